@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Collections;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+namespace ZendeLia
+{
+    class ServerEnumerator : IEnumerable
+    {
+        private ArrayList aData;
+
+        public ServerEnumerator()
+        {
+            aData = new ArrayList();
+            NativeMethods.NETRESOURCE rsrc = new NativeMethods.NETRESOURCE();
+
+            EnumerateServers(
+                rsrc,
+                NativeMethods.ResourceScope.RESOURCE_GLOBALNET,
+                NativeMethods.ResourceType.RESOURCETYPE_DISK,
+                NativeMethods.ResourceUsage.RESOURCEUSAGE_CONTAINER,
+                NativeMethods.ResourceDisplayType.RESOURCEDISPLAYTYPE_SERVER
+            );
+
+            string localMachineName = Environment.MachineName;
+            if (!string.IsNullOrWhiteSpace(localMachineName))
+            {
+                // NOTE: This little block makes sure the local machine name will always
+                // appear in the list of computers that can be browsed.
+                if (aData.Count == 0 || 
+                    !aData.Cast<string>().Contains(localMachineName))
+                    aData.Add(localMachineName);
+            }
+            aData.Sort(StringComparer.OrdinalIgnoreCase);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return aData.GetEnumerator();
+        }
+
+        public int Count { get { return aData.Count; } }
+
+        private void EnumerateServers(
+            NativeMethods.NETRESOURCE pRsrc,
+            NativeMethods.ResourceScope scope,
+            NativeMethods.ResourceType type,
+            NativeMethods.ResourceUsage usage,
+            NativeMethods.ResourceDisplayType displayType
+        )
+        {
+
+            const uint dwBufferSize = 16384;
+
+            /*
+             * Allocate a buffer to receive the names and information about the network resources.
+             */
+            IntPtr lpBuffer = Marshal.AllocHGlobal((int)dwBufferSize);
+            IntPtr lphEnum = IntPtr.Zero;
+
+            /*
+             * Start call to WNetEnumResource to list available network resources.
+             */
+            UInt32 retval = NativeMethods.WNetOpenEnum(
+                scope,
+                type,
+                usage,
+                pRsrc,
+                out lphEnum
+            );
+
+            if ((int)retval == (int)NativeMethods.WinError.NO_ERROR)
+            {
+                while (true)
+                {
+                    uint dwResultEnum = 0xFFFFFFFF;
+                    /*
+                     * Call WNetEnumResource with resulting enumeration handle and a 16K buffer to list the network resources.
+                     */
+                    uint cbBuffer = dwBufferSize;
+
+                    retval = NativeMethods.WNetEnumResource(
+                        lphEnum,
+                        ref dwResultEnum,
+                        lpBuffer,
+                        ref cbBuffer
+                    );
+
+                    /*
+                     * If the WNetEnumResource function fails because either the dwBuffersize was too small
+                     * to contain a single entry, or there are no more entries, then exit the loop.
+                     */
+                    if (retval != (int)NativeMethods.WinError.NO_ERROR)
+                        break;
+
+                    for (int i = 0; i < dwResultEnum; i++)
+                    {
+                        Marshal.PtrToStructure(
+                            (IntPtr)((ulong)lpBuffer + (ulong)(Marshal.SizeOf(typeof(NativeMethods.NETRESOURCE))) * (ulong)i),
+                            pRsrc
+                        );
+
+                        if (pRsrc.dwDisplayType == displayType)
+                            aData.Add(pRsrc.lpRemoteName.TrimStart(new char[] { '\\' }));
+
+                        /*
+                         * Call ourselves recursively
+                         */
+                        if ((pRsrc.dwUsage & NativeMethods.ResourceUsage.RESOURCEUSAGE_CONTAINER) == NativeMethods.ResourceUsage.RESOURCEUSAGE_CONTAINER)
+                            EnumerateServers(pRsrc, scope, type, usage, displayType);
+                    }
+                }
+
+                /*
+                 * Call WNetCloseEnum to end the enumeration.
+                 */
+                NativeMethods.WNetCloseEnum(lphEnum);
+            }
+            /*
+             * Free memory now
+             */
+            Marshal.FreeHGlobal(lpBuffer);
+        }
+    }
+}
