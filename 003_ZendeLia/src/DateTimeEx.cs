@@ -19,7 +19,7 @@ namespace ZendeLia
         }
 
         // Supply a 2-digit year if you can be certain that it won't be adjusted incorrectly
-        public static int IncludeCentury(int Year)
+        public static int IncludeCentury(this int Year)
         {
             // Two-digit years go into the current century unless that lands more than 50 years
             // ahead. With a current year of 2010, 75 gives 1975 and 55 gives 2055. Other values

@@ -12,8 +12,6 @@ using System.Data;
 using System.IO;
 using System.IO.Compression;
 
-using HistorianInterface;
-using HistorianInterface.Extensions;
 #endregion
 
 namespace ZendeLia

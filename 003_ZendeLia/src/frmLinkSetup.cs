@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace ZendeLia
 {
-    public class frmLinkSetup : Form
+    public partial class frmLinkSetup : Form
     {
         /// <summary>
         /// The main form owns the shared caches this dialog reads and extends: servers, databases
