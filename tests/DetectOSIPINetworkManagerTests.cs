@@ -5,7 +5,6 @@ using Xunit;
 
 namespace ZendeLia.Tests
 {
-    [Collection("environment")]
     public class DetectOSIPINetworkManagerTests
     {
         static (int, string) Run(params string[] unitFiles)
