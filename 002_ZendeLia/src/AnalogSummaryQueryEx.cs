@@ -16,21 +16,21 @@ namespace ZendeLia
         public static bool DataIsAcceptable(this AnalogSummaryQueryResult result, SummaryType SummaryType)
         {
             // The raw OPC quality code is mapped to the historian's own quality scale, so that
-            // only Good and GoodInterpolated readings pass.
+            // only Good readings pass.
             var quality = StaticMembers.OPCQualityToDataQuality((OPCQuality)result.OpcQuality);
-            bool retval = quality == HistorianData.DataQuality.Good || quality == HistorianData.DataQuality.GoodInterpolated;
+            bool retval = quality == HistorianData.DataQuality.Good;
             switch (SummaryType)
             {
                 // Quality alone is not enough. Each summary kind also needs its own figures to be
                 // real numbers, because NaN means that figure is absent.
-                case SummaryType.All:
+                case SummaryType.Avg:
                     retval &= !double.IsNaN(result.Average);
                     retval &= !double.IsNaN(result.Maximum);
                     break;
-                case SummaryType.Maximum:
+                case SummaryType.Max:
                     retval &= !double.IsNaN(result.Maximum);
                     break;
-                case SummaryType.Minumum:
+                case SummaryType.Min:
                     retval &= !double.IsNaN(result.Minimum);
                     break;
                 case SummaryType.Count:

@@ -14,10 +14,10 @@ namespace ZendeLia
         /// <param name="result">The ArchestrA data result</param>
         public static bool DataIsAcceptable(this HistoryQueryResult result)
         {
-            // A raw reading counts only if its quality is Good or GoodInterpolated and its value
+            // A raw reading counts only if its quality is Good and its value
             // is not NaN. A good-quality row with no number is still rejected.
             var quality = StaticMembers.OPCQualityToDataQuality((OPCQuality)result.OpcQuality);
-            return ( quality == HistorianData.DataQuality.Good || quality == HistorianData.DataQuality.GoodInterpolated )
+            return quality == HistorianData.DataQuality.Good
                 && !double.IsNaN(result.Value);
         }
     }

@@ -36,7 +36,7 @@ namespace ZendeLia {
 
     #region Properties
 
-    public HistorianTypeEnum HistorianType => HistorianTypeEnum.PIServer;
+    public HistorianTypeEnum HistorianType => HistorianTypeEnum.OSIPI;
 
     public string Server => _piServer == null ? "" : _piServer.Name;
 
@@ -229,12 +229,12 @@ namespace ZendeLia {
             // The last interval may run past EndDate. Example: 00:00 to 01:30 at 60 minutes gives
             // 00:00–01:00 and 01:00–02:00.
             do {
-              if (Resolution == Resolution.OneDay) {
+              if (Resolution == Resolution.Daily) {
                 interval_en = interval_st.AddDays(1);
               }
               else {
                 // The Resolution value is taken as the interval length in minutes for every
-                // setting except OneDay.
+                // setting except Daily.
                 interval_en = interval_st.AddMinutes((int)Resolution);
               }
               AFTimeRange timeRange = new AFTimeRange(interval_st, interval_en);
@@ -244,7 +244,7 @@ namespace ZendeLia {
             } while (interval_en < (DateTime)range.EndTime);
 
             foreach (KeyValuePair<AFSummaryTypes, AFValues> dataVals in tagObj.Summaries(timeIntervals, false, calc, AFCalculationBasis.TimeWeighted,
-                                                                                          (Resolution == Resolution.OneDay) ? AFTimestampCalculation.EarliestTime : AFTimestampCalculation.MostRecentTime)) {
+                                                                                          (Resolution == Resolution.Daily) ? AFTimestampCalculation.EarliestTime : AFTimestampCalculation.MostRecentTime)) {
               if (_requestCancel) {
                 ResetCancelFlag();
                 return new List<HistorianData>();
@@ -418,7 +418,7 @@ namespace ZendeLia {
     public void ResetCancelFlag() => _requestCancel = false;
 
     /// <summary>
-    /// Maps an archive status to a quality. A null value or an unlisted status gives Unset.
+    /// Maps an archive status to a quality. A null value or an unlisted status gives Unknown.
     /// </summary>
     HistorianData.DataQuality ResolveDataQuality(AFValue Value) {
       if (Value != null) {
@@ -434,24 +434,24 @@ namespace ZendeLia {
 
           case AFValueStatus.BadSubstituteValue:
           case AFValueStatus.Questionable:
-            return HistorianData.DataQuality.Questionable;
+            return HistorianData.DataQuality.Uncertain;
         }
       }
-      return HistorianData.DataQuality.Unset;
+      return HistorianData.DataQuality.Unknown;
     }
 
     AFSummaryTypes ResolveSummaryType(SummaryType SummaryType) {
       switch (SummaryType) {
-        case SummaryType.Total:
+        case SummaryType.Count:
           return AFSummaryTypes.Count;
 
-        case SummaryType.Maximum:
+        case SummaryType.Max:
           return AFSummaryTypes.Maximum;
 
-        case SummaryType.Minimum:
+        case SummaryType.Min:
           return AFSummaryTypes.Minimum;
 
-        case SummaryType.Average:
+        case SummaryType.Avg:
           return AFSummaryTypes.Average;
       }
       // None, and any value not listed above, cannot be mapped, so summary reads with it throw

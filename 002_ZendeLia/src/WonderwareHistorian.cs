@@ -42,7 +42,7 @@ namespace ZendeLia
         {
             get
             {
-                return HistorianTypeEnum.WonderwareHistorian;
+                return HistorianTypeEnum.Wonderware;
             }
         }
 
@@ -145,7 +145,7 @@ namespace ZendeLia
             _args.UseArchestrAUser = false;
 
             string logMessage = string.Format("Attempting connection to '{0}' for user '{1}'.", Server, _args.UserName);
-            HistorianLogger.WriteToLog(HistorianType, logMessage, HistorianLogEntryType.Audit);
+            HistorianLogger.WriteToLog(HistorianType, logMessage, HistorianLogEntryType.Information);
 
             if (_histAccess.OpenConnection(_args, out _lastError))
             {
@@ -547,22 +547,22 @@ namespace ZendeLia
 
                                         switch (SummaryType)
                                         {
-                                            case SummaryType.Average:
+                                            case SummaryType.Avg:
                                                 // An Average row with no samples is skipped instead
                                                 // of being returned with an empty value. Maximum and
                                                 // Minimum rows are kept even when ValueCount is 0.
                                                 if (query.QueryResult.ValueCount == 0) continue;
                                                 data.Value = query.QueryResult.Average;
                                                 break;
-                                            case SummaryType.Maximum:
+                                            case SummaryType.Max:
                                                 data.Value = query.QueryResult.Maximum;
                                                 break;
-                                            case SummaryType.Minimum:
+                                            case SummaryType.Min:
                                                 data.Value = query.QueryResult.Minimum;
                                                 break;
-                                            // Start rows carry the sample count of the interval as
+                                            // Count rows carry the sample count of the interval as
                                             // a double, not a value of the tag.
-                                            case SummaryType.Start:
+                                            case SummaryType.Count:
                                                 data.Value = Convert.ToDouble(query.QueryResult.ValueCount);
                                                 break;
                                         }
@@ -1008,7 +1008,7 @@ namespace ZendeLia
 
         public void RequestCancel()
         {
-            HistorianLogger.WriteToLog(HistorianType, "User requested cancel.", HistorianLogEntryType.Audit);
+            HistorianLogger.WriteToLog(HistorianType, "User requested cancel.", HistorianLogEntryType.Information);
             // The flag is only polled; nothing is interrupted. Long SDK calls finish before the
             // request is seen.
             _requestCancel = true;
