@@ -139,7 +139,7 @@ namespace ArchestrA
         {
             _server = HistorianStore.FindServer(args.ServerName);
             if (_server == null)
-                return Fail(string.Format("Cannot connect to historian server '{0}': server not found", args.ServerName), out error);
+                return Fail(string.Format("Cannot connect to historian server '{0}': no such server folder in $HISTORIAN_STANDIN_DIR", args.ServerName), out error);
             _connected = true;
             error = Ok;
             return true;

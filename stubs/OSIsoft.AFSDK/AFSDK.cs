@@ -31,7 +31,7 @@ namespace OSIsoft.AF.PI
     public enum PIAuthenticationMode { WindowsAuthentication }
     public enum PIPointType { Null, Int16, Int32, Float32, Float64, Digital, Blob }
 
-    /// <summary>The known servers: the server folders of the store.</summary>
+    /// <summary>The known servers: the server folders of the store; the default is the first by name.</summary>
     public class PIServers
     {
         readonly string[] _names = HistorianStore.Servers();
@@ -68,7 +68,7 @@ namespace OSIsoft.AF.PI
         void Open()
         {
             if (HistorianStore.FindServer(ConnectionInfo.Host) == null)
-                throw new InvalidOperationException(string.Format("Cannot connect to PI Server '{0}': server not found", ConnectionInfo.Host));
+                throw new InvalidOperationException(string.Format("Cannot connect to PI Server '{0}': no such server folder in $HISTORIAN_STANDIN_DIR", ConnectionInfo.Host));
             ConnectionInfo.IsConnected = true;
         }
 
