@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace ZendeLia.Tests
@@ -120,6 +122,18 @@ namespace ZendeLia.Tests
             Assert.Equal("DAT", HistorianLogEntryType.DataCollectionEvent.GetDescription());
             Assert.Equal("Hourly", AutoCollectFrequency.Hourly.GetDescription());
             Assert.Equal("No Automation", AutoCollectFrequency.None.GetDescription());
+        }
+
+        [Fact]
+        public void LogLinesCarryDateTimeLevelAndText()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZendeLia", "Historian", "OSIPI", "Historian.log");
+            string text = "log test " + Guid.NewGuid();
+            HistorianLogger.WriteToLog(HistorianTypeEnum.OSIPI, text, HistorianLogEntryType.Warning);
+            HistorianLogger.WriteToLog(HistorianTypeEnum.OSIPI, " ", HistorianLogEntryType.Error);
+            string line = File.ReadAllLines(path).Last();
+            Assert.Equal(string.Format("{0} (WRN) {1}", DateTime.Now.ToString(StaticMembers.dateFormat), text), line.Remove(line.IndexOf(' ') + 1, 9));
+            Assert.Matches(@"^\S+ \d\d:\d\d:\d\d ", line);
         }
     }
 }
