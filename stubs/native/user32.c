@@ -1,21 +1,12 @@
 /* Stand-in for the Windows user32 and Mpr (network browsing) entry points the UI calls (see
-   App.config dllmap), plus the kernel32 tick count and thread id they are used with (weak, so a
-   kernel32 stand-in may define them instead). The windows are Mono's own, not Win32 windows:
+   App.config dllmap), plus the kernel32 thread id CenterWinDialog uses (weak, so a kernel32
+   stand-in may define it instead). The windows are Mono's own, not Win32 windows:
    class longs are kept in a table per window handle and thread window lists are empty. */
-#include <dlfcn.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
-#include <time.h>
 #include <unistd.h>
 #include <sys/syscall.h>
-
-__attribute__((weak)) uint32_t GetTickCount(void)
-{
-    struct timespec ts;
-    clock_gettime(CLOCK_MONOTONIC, &ts);
-    return (uint32_t)(ts.tv_sec * 1000u + ts.tv_nsec / 1000000);
-}
 
 __attribute__((weak)) int GetCurrentThreadId(void) { return (int)syscall(SYS_gettid); }
 
@@ -54,40 +45,6 @@ int ShowWindow(void *hwnd, int cmd) { return 0; }
 
 /* No Win32 windows belong to the thread, so the callback is never called. */
 int EnumThreadWindows(int tid, int (*cb)(void *, void *), void *lp) { return 1; }
-
-/* ---- last keyboard/mouse input: the X server's idle time (XScreenSaver extension) ---- */
-typedef struct { uint32_t cbSize; uint32_t dwTime; } LASTINPUTINFO;
-typedef struct { unsigned long window; int state, kind; unsigned long til_or_since, idle, eventMask; } XSSInfo;
-
-int GetLastInputInfo(LASTINPUTINFO *plii)
-{
-    static void *(*openDisplay)(const char *);
-    static void *(*allocInfo)(void);
-    static int (*queryInfo)(void *, unsigned long, XSSInfo *);
-    static unsigned long (*rootWindow)(void *, int);
-    static int (*defaultScreen)(void *);
-    static void *display;
-    XSSInfo *info;
-    int ok;
-    if (!plii || plii->cbSize != sizeof *plii) return 0;
-    if (!display) {
-        void *x11 = dlopen("libX11.so.6", RTLD_LAZY), *xss = dlopen("libXss.so.1", RTLD_LAZY);
-        if (!x11 || !xss) return 0;
-        openDisplay = dlsym(x11, "XOpenDisplay");
-        rootWindow = dlsym(x11, "XRootWindow");
-        defaultScreen = dlsym(x11, "XDefaultScreen");
-        allocInfo = dlsym(xss, "XScreenSaverAllocInfo");
-        queryInfo = dlsym(xss, "XScreenSaverQueryInfo");
-        if (!openDisplay || !rootWindow || !defaultScreen || !allocInfo || !queryInfo) return 0;
-        display = openDisplay(NULL);
-        if (!display) return 0;
-    }
-    info = allocInfo();
-    ok = info && queryInfo(display, rootWindow(display, defaultScreen(display)), info);
-    if (ok) plii->dwTime = GetTickCount() - (uint32_t)info->idle;
-    free(info);
-    return ok ? 1 : 0;
-}
 
 /* ---- Mpr network browsing: no network neighbourhood, only this machine as a server ---- */
 typedef struct {
