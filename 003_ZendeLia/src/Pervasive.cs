@@ -152,7 +152,7 @@ namespace ZendeLia
         {            
             // Only the machine-level PATH is searched. The first directory holding w3btrv7.dll
             // wins, and null means none was found.
-            string[] paths = System.Environment.GetEnvironmentVariable("PATH", System.EnvironmentVariableTarget.Machine).Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);
+            string[] paths = (System.Environment.GetEnvironmentVariable("PATH", System.EnvironmentVariableTarget.Machine)+"").Split(new char[] {';'}, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (string s in paths)
             {
