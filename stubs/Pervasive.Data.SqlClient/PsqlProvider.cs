@@ -87,13 +87,14 @@ namespace Pervasive.Data.SqlClient
         protected override DbParameter CreateDbParameter() => new PsqlParameter();
 
         // Pervasive's forms in SQLite's words: '?' parameters bind by position (left unnamed), the
-        // IDENTITY type is a column numbered on insert, @@IDENTITY the last number given.
+        // IDENTITY type is the key column numbered on insert, @@IDENTITY the last number given.
         SqliteCommand Translate()
         {
             var c = ((PsqlConnection)DbConnection).Inner.CreateCommand();
             c.CommandTimeout = CommandTimeout;
             c.Transaction = DbTransaction as SqliteTransaction;
-            c.CommandText = Regex.Replace(CommandText.Replace("@@IDENTITY", "last_insert_rowid()"), @"\bIDENTITY\b", "INTEGER PRIMARY KEY", RegexOptions.IgnoreCase);
+            c.CommandText = Regex.Replace(CommandText.Replace("@@IDENTITY", "last_insert_rowid()"), @"\bIDENTITY\b([^,]*\bPRIMARY\s+KEY)?",
+                m => "INTEGER" + (m.Groups[1].Success ? m.Groups[1].Value : " PRIMARY KEY"), RegexOptions.IgnoreCase);
             foreach (DbParameter p in _parameters)
                 c.Parameters.Add(new SqliteParameter(p.DbType, p.Value));
             return c;
