@@ -8,10 +8,10 @@ namespace ZendeLia.Tests
 {
     public class UiTests
     {
-        static Control Find(Control form, string name) => form.Controls.Find(name, true)[0];
+        internal static Control Find(Control form, string name) => form.Controls.Find(name, true)[0];
 
         // The user's click on a dialog button as it reaches the strip (Mono's PerformClick does not).
-        static void ClickButton(Form form, string name)
+        internal static void ClickButton(Form form, string name)
         {
             ToolStripItem button = Button(form, name);
             Assert.True(button.Enabled);
@@ -19,13 +19,13 @@ namespace ZendeLia.Tests
                 .Invoke(button.Owner, new object[] { new ToolStripItemClickedEventArgs(button) });
         }
 
-        static ToolStripItem Button(Form form, string name) => AllControls(form).OfType<ToolStrip>().Select(s => s.Items[name]).First(i => i != null);
+        internal static ToolStripItem Button(Form form, string name) => AllControls(form).OfType<ToolStrip>().Select(s => s.Items[name]).First(i => i != null);
 
-        static Control[] AllControls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(AllControls(x))).ToArray();
+        internal static Control[] AllControls(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(AllControls(x))).ToArray();
 
         // Shows the dialog the way frmLinkSetup does, runs drive once it is on screen, and closes it
         // with Cancel after 10 s should the drive not close it.
-        static DialogResult ShowDriven(Form dialog, Action<Form> drive)
+        internal static DialogResult ShowDriven(Form dialog, Action<Form> drive)
         {
             Exception error = null;
             var watchdog = new Timer { Interval = 10000 };

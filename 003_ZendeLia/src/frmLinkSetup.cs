@@ -520,11 +520,11 @@ namespace ZendeLia
                 string server = cmbZendeLiaServer.Text.ToUpper();
                 try
                 {
-                    // The timeout is 3000 ms. Only a thrown PingException stops here. A reply with
+                    // The timeout is 3000 ms. Only a thrown exception stops here. A reply with
                     // a non-success status still goes on to the SQL connection test.
                     new System.Net.NetworkInformation.Ping().Send(server, 3000);
                 }
-                catch (System.Net.NetworkInformation.PingException)  // couldn't ping the server
+                catch (System.Exception)  // couldn't ping the server
                 {
                     this.cmbZendeLiaServer.Focus();
                     this.cmbZendeLiaServer.SelectAll();
@@ -968,7 +968,7 @@ namespace ZendeLia
             {
                 // A start date is accepted when no end date is set (default(DateTime)) or the end
                 // is not earlier. Otherwise the start is cleared.
-                DateTime endHDate = StringEx.ToDateTime(atbEndDate.Text);
+                DateTime endHDate = StringEx.ToDateTime(atbEndDate.Text, false);
                 if (endHDate == default(DateTime) || endHDate >= result)
                     atbStartDate.Text = result.ToString(StaticMembers.dateFormat);
                 else
@@ -986,7 +986,7 @@ namespace ZendeLia
             {
                 // An end date is accepted only when it is not before the start. A start that reads
                 // as default(DateTime) lets any end through.
-                if (StringEx.ToDateTime(atbStartDate.Text) <= result)
+                if (StringEx.ToDateTime(atbStartDate.Text, false) <= result)
                     atbEndDate.Text = result.ToString(StaticMembers.dateFormat);
                 else
                     atbEndDate.Text = "";
@@ -1011,8 +1011,8 @@ namespace ZendeLia
                  cmbZendeLiaServer.SelectedIndex >= 0 && cmbZendeLiaDatabase.SelectedIndex >= 0 &&
                  cmbResolution.SelectedIndex >= 0 && cmbSummaryType.SelectedIndex >= 0)
             {
-                DateTime startDate = StringEx.ToDateTime(atbStartDate.Text);
-                DateTime endDate   = StringEx.ToDateTime(atbEndDate.Text);
+                DateTime startDate = StringEx.ToDateTime(atbStartDate.Text, false);
+                DateTime endDate   = StringEx.ToDateTime(atbEndDate.Text, false);
                 if (!startDate.Equals(default(DateTime)) && !endDate.Equals(default(DateTime)))
                 {
                     listView.Items.Clear();

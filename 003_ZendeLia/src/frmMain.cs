@@ -334,9 +334,10 @@ namespace ZendeLia
             if (dgvLinks.CurrentRow == null || !tsbtnEdit.Enabled)
                 return;
             int linkID = (int)((DataRowView)dgvLinks.CurrentRow.DataBoundItem)["LinkID"];
+            // Edit mode closes itself after a save and still reports Cancel, so the list is read again.
             using (frmLinkSetup frm = new frmLinkSetup(this, LinkSetupMode.Edit, linkID))
-                if (frm.ShowDialog(this) == DialogResult.OK)
-                    RefreshLinks();
+                frm.ShowDialog(this);
+            RefreshLinks();
         }
 
         private void tsbtnCollect_Click(object sender, EventArgs e)
