@@ -520,11 +520,11 @@ namespace ZendeLia
                 string server = cmbZendeLiaServer.Text.ToUpper();
                 try
                 {
-                    // The timeout is 3000 ms. Only a thrown PingException stops here. A reply with
+                    // The timeout is 3000 ms. Only a thrown exception stops here. A reply with
                     // a non-success status still goes on to the SQL connection test.
                     new System.Net.NetworkInformation.Ping().Send(server, 3000);
                 }
-                catch (System.Net.NetworkInformation.PingException)  // couldn't ping the server
+                catch (System.Exception)  // couldn't ping the server
                 {
                     this.cmbZendeLiaServer.Focus();
                     this.cmbZendeLiaServer.SelectAll();
