@@ -8,10 +8,10 @@ namespace ZendeLia.Tests
 {
     public class UiTests
     {
-        static Control Find(Control form, string name) => form.Controls.Find(name, true)[0];
+        internal static Control Find(Control form, string name) => form.Controls.Find(name, true)[0];
 
         // The user's click on a dialog button as it reaches the strip (Mono's PerformClick does not).
-        static void ClickButton(Form form, string name)
+        internal static void ClickButton(Form form, string name)
         {
             ToolStripItem button = Button(form, name);
             Assert.True(button.Enabled);
@@ -41,7 +41,7 @@ namespace ZendeLia.Tests
             return result;
         }
 
-        static string Text(DateTime d) => d.ToString(StaticMembers.dateFormat);
+        internal static string Text(DateTime d) => d.ToString(StaticMembers.dateFormat);
 
         [Fact]
         public void CalendarReturnsTheDateEntered()

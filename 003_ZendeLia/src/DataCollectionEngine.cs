@@ -157,19 +157,19 @@ namespace ZendeLia
                             // per-facility note table below.
                             double dbVer = double.TryParse(sqlCon.ReadString("SELECT Value FROM \"Options\" WHERE OptionName = 'DbVersion'"), out dbVer) ? dbVer : 0;
 
-                            // One event object per link, overwritten for each value before it is
-                            // reported.
-                            CollectionEvent ce = new CollectionEvent();
-                            ce.histServer = _mainForm.Historian.Server;
-                            ce.histTag = link.HistorianTag;
-                            ce.dbServer = link.DatabaseServer;
-                            ce.dbName = link.DatabaseName;
-                            ce.flp.FacDir = link.FacDir;
-                            ce.flp.LocName = link.LocName;
-                            ce.flp.ParName = link.ParName;
-
                             foreach (HistorianData data in dataList)
                             {
+                                // One event object per value: the report reaches its handler
+                                // after the worker has moved on.
+                                CollectionEvent ce = new CollectionEvent();
+                                ce.histServer = _mainForm.Historian.Server;
+                                ce.histTag = link.HistorianTag;
+                                ce.dbServer = link.DatabaseServer;
+                                ce.dbName = link.DatabaseName;
+                                ce.flp.FacDir = link.FacDir;
+                                ce.flp.LocName = link.LocName;
+                                ce.flp.ParName = link.ParName;
+
                                 try
                                 {
                                     // Good values are always stored. Uncertain and Unknown values

@@ -268,6 +268,8 @@ namespace ZendeLia
             _engine.RunWorkerCompleted += (s, e) => this.InvokeEx(f =>
             {
                 _engine = null;
+                // A cancel the historian did not meet would empty the next run's first request.
+                Historian.ResetCancelFlag();
                 UpdateStatus();
                 tsslStatus.Text = e.Cancelled ? "Data collection cancelled" : "Data collection complete";
                 RefreshLinks();
