@@ -41,7 +41,7 @@ namespace ZendeLia.Tests
             return result;
         }
 
-        static string Text(DateTime d) => d.ToString(StaticMembers.dateFormat);
+        internal static string Text(DateTime d) => d.ToString(StaticMembers.dateFormat);
 
         [Fact]
         public void CalendarReturnsTheDateEntered()
