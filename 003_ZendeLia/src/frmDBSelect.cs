@@ -13,8 +13,6 @@ namespace ZendeLia
     {
         #region Members
 
-        private frmMain _mainForm;
-
         private IContainer components;
         private Label lblServer;
         private TextBox txtServer;
@@ -47,7 +45,6 @@ namespace ZendeLia
         {
             InitializeComponent();
             this.StartPosition = FormStartPosition.CenterParent;
-            _mainForm = MainForm;
             this.txtServer.Text = Server;
         }
 
