@@ -141,5 +141,14 @@ namespace ZendeLia.Tests
             _h.WriteValues("Flow", new Dictionary<DateTime, object> { { w, 7.5 }, { w.AddMinutes(15), 8.25 } });
             Assert.Equal(new[] { 7.5, 8.25 }, _h.GetValues("Flow", w, w.AddMinutes(15), Resolution.Hourly, SummaryType.None).Select(d => (double)d.Value));
         }
+
+        [Fact]
+        public void WritesRightAfterConnect()
+        {
+            Assert.True(_h.Connect("WWSrv"));
+            DateTime w = L(T0.AddDays(3));
+            _h.WriteValues("Flow", new Dictionary<DateTime, object> { { w, 7.5 } });
+            Assert.Equal(new[] { 7.5 }, _h.GetValues("Flow", w, w, Resolution.Hourly, SummaryType.None).Select(d => (double)d.Value));
+        }
     }
 }

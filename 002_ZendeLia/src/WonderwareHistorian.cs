@@ -24,7 +24,7 @@ namespace ZendeLia
 
         /// <summary>
         /// Created by Connect and disposed by Disconnect or by a failed open. Methods other than
-        /// GetValues and WriteValues use it without a null check.
+        /// GetValues, WriteValues and TagExists use it without a null check.
         /// </summary>
         private HistorianAccess _histAccess;
         private string _loggedInUser = "";
@@ -123,6 +123,12 @@ namespace ZendeLia
             if (IsConnected() && _server.Equals(Server, StringComparison.OrdinalIgnoreCase))
             {
                 return true;
+            }
+
+            // A connection to another server is closed before its access object is replaced.
+            if (IsConnected())
+            {
+                Disconnect();
             }
 
             _server = Server;
@@ -608,9 +614,10 @@ namespace ZendeLia
                 return;
             }
 
-            // This check reads _status as the last GetStatus call left it and does not refresh it.
-            // Connect sets _status to null before it returns, so a status refresh (for example
-            // IsConnected) must happen between Connect and this call.
+            // The status is refreshed first, because Connect sets _status to null before it
+            // returns.
+            GetStatus();
+
             if (_status == null || !_status.ConnectedToServer)
             {
                 string logMessage = "Call to WriteValues() cannot succeed, no connection to server.";
@@ -683,7 +690,7 @@ namespace ZendeLia
                 // Sends the whole batch once, then retries on failure. A full server queue waits 1
                 // s before the next try. TimeRangeOverlaps and ValueOutOfRange from the server are
                 // retried at once. Any other error, or any client-interface error, logs and stops.
-                // After 11 failed sends in a row the method returns without logging.
+                // After 11 failed sends in a row the method logs and returns.
                 while (!_histAccess.SendValues(values, out _lastError))
                 {
                     if (_requestCancel)
@@ -709,6 +716,8 @@ namespace ZendeLia
 
                     if (count > 10)
                     {
+                        string logMessage = string.Format("WriteValues() gave up after {0} failed sends:  {1} ({2})", count, _lastError.ErrorDescription, _lastError.ErrorCode);
+                        HistorianLogger.WriteToLog(HistorianType, logMessage, HistorianLogEntryType.Error);
                         return;
                     }
                 }
@@ -722,14 +731,14 @@ namespace ZendeLia
         public string[] GetTagList()
         {
             _lastError = new HistorianAccessError();
+            string[] retValue = new string[0];
 
             try
             {
                 TagQuery query = _histAccess.CreateTagQuery();
                 TagQueryArgs tagQueryArgs = new TagQueryArgs();
                 tagQueryArgs.CacheTagInfo = false;
-                // Tags whose names start with Sys are left out of the list. On success the method
-                // returns before EndQuery, so the query is released only on the failure path.
+                // Tags whose names start with Sys are left out of the list.
                 tagQueryArgs.TagFilter = "not startswith(TagName, 'Sys')";
 
                 uint taskId;
@@ -746,9 +755,8 @@ namespace ZendeLia
                     }
                     else
                     {
-                        string[] retValue = new string[tagNames.Count];
+                        retValue = new string[tagNames.Count];
                         tagNames.CopyTo(retValue, 0);
-                        return retValue;
                     }
 
                     if (!query.EndQuery(out _lastError))
@@ -763,17 +771,17 @@ namespace ZendeLia
                 HistorianLogger.WriteToLog(HistorianType, logMessage, HistorianLogEntryType.Error);
             }
 
-            return new string[0];
+            return retValue;
         }
 
         public bool TagExists(ref string TagName)
         {
             _lastError = new HistorianAccessError();
 
-            HistorianTag tagInfo;
+            HistorianTag tagInfo = null;
             // On success, the name passed in is replaced by the name stored on the server, which
             // may differ in case.
-            bool result = _histAccess.GetTagInfoByName(TagName, true, out tagInfo, out _lastError);
+            bool result = _histAccess != null && _histAccess.GetTagInfoByName(TagName, true, out tagInfo, out _lastError);
 
             if (result && _lastError.ErrorCode == HistorianAccessError.ErrorValue.Success)
             {
