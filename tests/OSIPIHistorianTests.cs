@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -108,6 +109,23 @@ namespace ZendeLia.Tests
             DateTime w = L(T0.AddDays(3));
             _h.WriteValues("Flow", new Dictionary<DateTime, object> { { w, 7.5 }, { w.AddMinutes(15), 8.25 } });
             Assert.Equal(new[] { 7.5, 8.25 }, _h.GetValues("Flow", w, w.AddMinutes(15), Resolution.Hourly, SummaryType.None).Select(d => (double)d.Value));
+        }
+
+        [Fact]
+        public void AWriteTheServerRejectsIsReportedAndLogged()
+        {
+            string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZendeLia", "Historian", "OSIPI", "Historian.log");
+            long length = File.Exists(log) ? new FileInfo(log).Length : 0;
+            Assert.True(_h.Connect("PISrv"));
+
+            // Text is no value for a Float64 point: the server refuses the update.
+            _h.WriteValues("Flow", new Dictionary<DateTime, object> { { L(T0.AddDays(3)), "high" } });
+            Assert.NotEmpty(_h.LastError);
+            using (var r = new StreamReader(log))
+            {
+                r.BaseStream.Seek(length, SeekOrigin.Begin);
+                Assert.Contains(r.ReadToEnd().Split('\n'), l => l.Contains("(ERR) Error in WriteValues()"));
+            }
         }
 
         class RoundedComparer : IEqualityComparer<double>

@@ -62,7 +62,7 @@ namespace ZendeLia {
       // Disconnect also returns true when no server was held, so this only stops on a failed
       // disconnect.
       if (!Disconnect()) {
-        MessageBox.Show(@"Failed to disconnect from '{0}' before establishing new connection.",
+        MessageBox.Show($"Failed to disconnect from '{this.Server}' before establishing new connection.",
                         "Failed to Disconnect", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         _lastError = "Failed to Disconnect";
         return false;
@@ -316,7 +316,9 @@ namespace ZendeLia {
             }
           }
         }
-        catch {
+        catch (Exception exc) {
+          _lastError = exc.Message;
+          HistorianLogger.WriteToLog(HistorianType, "Error in WriteValues():  " + exc, HistorianLogEntryType.Error);
         }
       }
     }
@@ -342,7 +344,7 @@ namespace ZendeLia {
     }
 
     public bool TagExists(ref string TagName) {
-      return PIPoint.TryFindPIPoint(_piServer, TagName, out _);
+      return _piServer != null && PIPoint.TryFindPIPoint(_piServer, TagName, out _);
     }
 
     public List<TagInfo> GetTagInfo(params string[] TagNames) {
