@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlTypes;
 using System.IO;
 using Xunit;
 
@@ -135,6 +136,35 @@ namespace ZendeLia.Tests
                 Assert.False(sql.FieldExists("Options", "Nope"));
                 Assert.False(sql.FieldExists("Links", "Value"));
             }
+        }
+
+        [Fact]
+        public void ValuesTakeTheDbTypeOfWhatTheyHold()
+        {
+            object value;
+            // Doubles, decimals and money keep their double value, so they go as doubles.
+            Assert.Equal(DbType.Double, 123456789.125.ConvertToDbType(out value));
+            Assert.Equal(123456789.125, value);
+            Assert.Equal(DbType.Double, 1234567.25m.ConvertToDbType(out value));
+            Assert.Equal(1234567.25, value);
+            Assert.Equal(DbType.Double, new SqlMoney(1234567.25m).ConvertToDbType(out value));
+            Assert.Equal(1234567.25, value);
+
+            // The Sql types give the value they hold, a null one DBNull.
+            Assert.Equal(DbType.Int32, new SqlInt32(42).ConvertToDbType(out value));
+            Assert.Equal(42, value);
+            Assert.Equal(DbType.Int32, new SqlByte(7).ConvertToDbType(out value));
+            Assert.Equal(7, value);
+            Assert.Equal(DbType.Double, new SqlDouble(2.5).ConvertToDbType(out value));
+            Assert.Equal(2.5, value);
+            Assert.Equal(DbType.Double, new SqlDecimal(12.25m).ConvertToDbType(out value));
+            Assert.Equal(12.25, value);
+            Assert.Equal(DbType.Int32, SqlInt32.Null.ConvertToDbType(out value));
+            Assert.Equal(DBNull.Value, value);
+            Assert.Equal(DbType.DateTime, new SqlDateTime(2024, 3, 5, 6, 7, 8).ConvertToDbType(out value));
+            Assert.Equal(new DateTime(2024, 3, 5, 6, 7, 8), value);
+            Assert.Equal(DbType.DateTime, SqlDateTime.Null.ConvertToDbType(out value));
+            Assert.Equal(DBNull.Value, value);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Data;
+using System.Data.SqlTypes;
 using System.Reflection;
 
 namespace ZendeLia
@@ -86,18 +87,21 @@ namespace ZendeLia
         /// <summary>
         /// theObject must not be null, because GetType is called on it. Value starts as theObject
         /// and is replaced only where a conversion is listed; a failed conversion leaves
-        /// DBNull.Value. Unlisted types map to DbType.Object.
+        /// DBNull.Value. A Sql type converts through the value it holds. Unlisted types map to
+        /// DbType.Object.
         /// </summary>
         public static DbType ConvertToDbType(this object theObject, out object Value)
         {
             Value = theObject;
+            // The value a non-null Sql type holds; a null one stays as it is and fails to convert.
+            object heldValue = (theObject is INullable && !((INullable)theObject).IsNull) ? theObject.GetType().GetProperty("Value").GetValue(theObject, null) : theObject;
 
             switch (theObject.GetType().FullName)
             {
                 case "System.Int32":
                 case "System.Data.SqlTypes.SqlInt32":
                     // A value that cannot convert to Int32 is sent as DBNull.Value.
-                    try { Value = Convert.ToInt32(theObject); }
+                    try { Value = Convert.ToInt32(heldValue); }
                     catch { Value = DBNull.Value; }
                     return DbType.Int32;
 
@@ -113,11 +117,11 @@ namespace ZendeLia
                 case "System.Decimal":
                 case "System.Data.SqlTypes.SqlDecimal":
                 case "System.Single":
-                case "System.Data.SqlTypes.Single":
+                case "System.Data.SqlTypes.SqlSingle":
                     // Converted to double, with a failed conversion leaving DBNull.Value.
-                    try { Value = Convert.ToDouble(theObject); }
+                    try { Value = Convert.ToDouble(heldValue); }
                     catch { Value = DBNull.Value; }
-                    return DbType.Single;
+                    return DbType.Double;
 
                 case "System.DateTime":
                     if ((DateTime)Value < DateTime.MinValue || (DateTime)Value > DateTime.MaxValue)
@@ -125,7 +129,8 @@ namespace ZendeLia
                     return DbType.DateTime;
 
                 case "System.Data.SqlTypes.SqlDateTime":
-                    if ((DateTime)Value < DateTime.MinValue || (DateTime)Value > DateTime.MaxValue)
+                    Value = heldValue;
+                    if (!(Value is DateTime) || (DateTime)Value < DateTime.MinValue || (DateTime)Value > DateTime.MaxValue)
                         Value = DBNull.Value;
                     return DbType.DateTime;
 
@@ -149,9 +154,9 @@ namespace ZendeLia
                 case "System.Money":
                 case "System.SmallMoney":
                     // 'Convert the theObject to Double
-                    try { Value = Convert.ToDouble(theObject); }
+                    try { Value = Convert.ToDouble(heldValue); }
                     catch { Value = DBNull.Value; }
-                    return DbType.Single;
+                    return DbType.Double;
 
                 case "System.Guid":
                 case "System.Data.SqlTypes.SqlGuid":
@@ -160,7 +165,7 @@ namespace ZendeLia
                 // Bytes are widened to Int32.
                 case "System.Byte":
                 case "System.Data.SqlTypes.SqlByte":
-                    try { Value = Convert.ToInt32(theObject); }
+                    try { Value = Convert.ToInt32(heldValue); }
                     catch { Value = DBNull.Value; }
                     return DbType.Int32;
 
