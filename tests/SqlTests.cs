@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlTypes;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ZendeLia.Tests
@@ -136,6 +137,34 @@ namespace ZendeLia.Tests
                 Assert.False(sql.FieldExists("Options", "Nope"));
                 Assert.False(sql.FieldExists("Links", "Value"));
             }
+        }
+
+        [Fact]
+        public void MissingProviderGivesAClosedConnection()
+        {
+            // This configuration registers no SQLite provider: the factory's error box is closed.
+            Sql sql = null;
+            MainWindowSetup.Drive<Form>(() => sql = new Sql(DBProviderType.SQLite, "localhost", "PLANT", false), m => m.Close());
+            using (sql)
+            {
+                Assert.False(sql.ConnectionOpen);
+                Assert.False(sql.Execute("SELECT 1"));
+            }
+        }
+
+        [Fact]
+        public void BackupOfAMissingDatabaseFails()
+        {
+            MakeDb("PLANT", Options);
+            string dest = Path.Combine(_root, "backup");
+            Assert.True(Sql.BackupDatabase(DBProviderType.Pervasive, "localhost", "PLANT", dest, false));
+            Assert.True(File.Exists(Path.Combine(dest, "PLANT.zip")));
+            Assert.False(Sql.BackupDatabase(DBProviderType.Pervasive, "localhost", "NODB", dest, false));
+            Assert.False(File.Exists(Path.Combine(dest, "NODB.zip")));
+
+            Assert.False(Sql.BackupDatabaseXML(DBProviderType.Pervasive, "localhost", "NODB", dest, false));
+            Assert.False(Sql.BackupDatabaseXML(DBProviderType.Pervasive, "localhost", "PLANT", Path.Combine(_root, "nofolder"), false));
+            Assert.False(Sql.BackupDatabaseXML(DBProviderType.MySql, "localhost", "PLANT", dest, false));
         }
 
         [Fact]

@@ -46,15 +46,14 @@ namespace ZendeLia
 		#region Public Members
 
 		/// <summary>
-		/// This throws if the provider factory failed and _connection is null.
+		/// False also when the provider factory failed and _connection is null.
 		/// </summary>
-		public bool ConnectionOpen => _connection.State == ConnectionState.Open;
+		public bool ConnectionOpen => _connection != null && _connection.State == ConnectionState.Open;
 
 		/// <summary>
-		/// This auto-property is separate from _showErrors, which is the field that actually
-		/// controls the message boxes.
+		/// Reads and sets _showErrors, the field that controls the message boxes.
 		/// </summary>
-		public bool ShowErrors { get; set; }
+		public bool ShowErrors { get { return _showErrors; } set { _showErrors = value; } }
 
         public Exception LastError => _lastError;
 
@@ -413,8 +412,8 @@ namespace ZendeLia
 
                             // Now get the database directory from the server
                             string dbDir = "";
-                            // If the database path lookup fails, no zip is written but success
-                            // stays true.
+                            // If the database path lookup fails, no zip is written and success
+                            // becomes false.
                             if (new Pervasive().GetDbPath(ServerName, DatabaseName, ref dbDir))
                             {
 
@@ -435,14 +434,16 @@ namespace ZendeLia
                                 }
                                 catch (Exception e)
                                 {
-                                    // This message ignores ShowErrors and always appears.
-                                    MessageBox.Show("Error saving compressed backup file:" +
-                                        $"\n\n{e}", "Backup Failed", MessageBoxButtons.OK, MessageBoxIcon.Error
-                                    );
+                                    if (ShowErrors)
+                                        MessageBox.Show("Error saving compressed backup file:" +
+                                            $"\n\n{e}", "Backup Failed", MessageBoxButtons.OK, MessageBoxIcon.Error
+                                        );
                                     success = false;
                                 }
 
                             }
+                            else
+                                success = false;
 
                         }
 
@@ -603,9 +604,9 @@ namespace ZendeLia
 
         public static bool BackupDatabaseXML(DBProviderType ProviderType, string ServerName, string DatabaseName, string DestinationPath, bool ShowErrors = true)
         {
-            // Failing any precondition skips the backup entirely, yet the method still returns
-            // true. DatabaseExists only handles Pervasive and SQL Server, so MySql and SQLite
-            // never pass this check.
+            // Failing any precondition skips the backup entirely, and the method returns false.
+            // DatabaseExists only handles Pervasive and SQL Server, so MySql and SQLite never pass
+            // this check.
             if (!string.IsNullOrWhiteSpace(ServerName) && 
 				!string.IsNullOrWhiteSpace(DatabaseName) && 
 				DatabaseExists(ProviderType, ServerName, DatabaseName) && 
@@ -794,9 +795,9 @@ namespace ZendeLia
                                                                 // If the value is byte array then encode it for Xml
                                                                 if (col.DataType == typeof(byte[]))
                                                                 {
-                                                                    // A null binary value is DBNull, and casting it to
-                                                                    // byte[] throws, which aborts the whole backup.
-                                                                    writer.WriteElementString(col.ColumnName, Convert.ToBase64String((byte[])rdr[col.ColumnName]));
+                                                                    // A null binary value is DBNull, and is written
+                                                                    // empty like other null values.
+                                                                    writer.WriteElementString(col.ColumnName, Convert.ToBase64String(rdr[col.ColumnName] as byte[] ?? new byte[0]));
                                                                 }
                                                                 else
                                                                 {
@@ -861,10 +862,8 @@ namespace ZendeLia
                                     if (ShowErrors)
                                     {
                                         MessageBox.Show("Error creating ZIP file from backup:\n\n" + e, "Backup Failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                                        // With ShowErrors off, a zip failure falls through to the
-                                        // final return of true.
-                                        return false;
                                     }
+                                    return false;
                                 }
                                 finally
                                 {
@@ -875,6 +874,7 @@ namespace ZendeLia
 
                                 if (ShowErrors)
                                     MessageBox.Show($"Finished backing up database '{DatabaseName}'.", "Backup Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                return true;
 
                             }
 
@@ -891,7 +891,7 @@ namespace ZendeLia
 
             }
 
-            return true;
+            return false;
 
         }
 
@@ -938,9 +938,10 @@ namespace ZendeLia
                                 // Escape single '' quotes
                                 string dbName = StringEx.SqlSafe(DatabaseName)?.Replace("]", "]]");
 
-                                // The results of CREATE and ALTER are not checked, so true is
-                                // returned even when both fail.
-                                sql.Execute($"CREATE DATABASE [{dbName}];");
+                                // A failed CREATE returns false. The result of ALTER is not
+                                // checked, as the database exists by then.
+                                if (!sql.Execute($"CREATE DATABASE [{dbName}];"))
+                                    return false;
                                 sql.Execute($"ALTER DATABASE [{dbName}] SET AUTO_CLOSE OFF;");
                                 return true;
 
@@ -962,8 +963,7 @@ namespace ZendeLia
                                 string dbName = StringEx.SqlSafe(DatabaseName)?.Replace("`", "``");
 
                                 // Create the database if it doesn't exist already
-                                sql.Execute($"CREATE DATABASE IF NOT EXISTS `{dbName}`;");
-                                return true;
+                                return sql.Execute($"CREATE DATABASE IF NOT EXISTS `{dbName}`;");
 
                             }
 
@@ -1225,13 +1225,12 @@ namespace ZendeLia
 		/// <returns>True if the table exists, false otherwise.</returns>
 		public bool TableExists(string tableName)
 		{
-			// The provider is the global default, not this instance's _providerType.
-			return TableExists(StaticMembers.providerType, tableName, false);
+			return TableExists(_providerType, tableName, false);
 		}
 
 		public bool TableExists(string tableName, bool fileMustExist)
 		{
-			return TableExists(StaticMembers.providerType, tableName, fileMustExist);
+			return TableExists(_providerType, tableName, fileMustExist);
 		}
 
 		public bool TableExists(DBProviderType providerType, string tableName, bool fileMustExist)
@@ -1286,7 +1285,7 @@ namespace ZendeLia
 
 		public bool FieldExists(string tableName, string fieldName)
 		{
-			return FieldExists(StaticMembers.providerType, tableName, fieldName);
+			return FieldExists(_providerType, tableName, fieldName);
 		}
 
 		public bool FieldExists(DBProviderType providerType, string tableName, string fieldName)
@@ -1770,9 +1769,9 @@ namespace ZendeLia
 					return boolVal;
 			}
 
-			// Reaching this point with an open connection means the value was neither an integer
-			// nor a boolean, and that returns true.
-			return success;
+			// Reaching this point means a closed connection, or a value that was neither an
+			// integer nor a boolean, and both return false.
+			return false;
 
 		}
 
