@@ -392,9 +392,10 @@ namespace ZendeLia
                                 while (result == 7011)
                                 {
                                     DtiPvDisconnect();
-                                    // PvStop is called directly, so _dtiStarted stays set and the
-                                    // final DtiPvStop still stops the engine.
+                                    // PvStop and PvStart are called directly, so _dtiStarted stays
+                                    // set and the final DtiPvStop still stops the engine.
                                     PvStop(0);
+                                    PvStart(0);
 
                                     using (frmSecureLogin l = new frmSecureLogin(serverName))
                                     {
@@ -479,6 +480,8 @@ namespace ZendeLia
                         // The path is returned in lower case whatever the server reports.
                         dbPath = dbPath.ToLower();
 
+                        // IsServerUnix opens its own connection, so this one is closed first.
+                        DtiPvDisconnect();
                         if (IsServerUnix(serverName))
                         {
                             // A Unix absolute path is turned into UNC form. For example,
