@@ -68,7 +68,7 @@ namespace ZendeLia {
                 IdentitySQL = "SELECT CAST(@@IDENTITY AS INT);";
                 break;
 			case DBProviderType.MySql:
-				IdentitySQL = "LAST_INSERT_ID();";
+				IdentitySQL = "SELECT LAST_INSERT_ID();";
 				break;
             case DBProviderType.SQLite:
                 IdentitySQL = "SELECT last_insert_rowid();";
