@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.Data.SqlTypes;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace ZendeLia.Tests
@@ -135,6 +137,63 @@ namespace ZendeLia.Tests
                 Assert.False(sql.FieldExists("Options", "Nope"));
                 Assert.False(sql.FieldExists("Links", "Value"));
             }
+        }
+
+        [Fact]
+        public void MissingProviderGivesAClosedConnection()
+        {
+            // This configuration registers no SQLite provider: the factory's error box is closed.
+            Sql sql = null;
+            MainWindowSetup.Drive<Form>(() => sql = new Sql(DBProviderType.SQLite, "localhost", "PLANT", false), m => m.Close());
+            using (sql)
+            {
+                Assert.False(sql.ConnectionOpen);
+                Assert.False(sql.Execute("SELECT 1"));
+            }
+        }
+
+        [Fact]
+        public void BackupOfAMissingDatabaseFails()
+        {
+            MakeDb("PLANT", Options);
+            string dest = Path.Combine(_root, "backup");
+            Assert.True(Sql.BackupDatabase(DBProviderType.Pervasive, "localhost", "PLANT", dest, false));
+            Assert.True(File.Exists(Path.Combine(dest, "PLANT.zip")));
+            Assert.False(Sql.BackupDatabase(DBProviderType.Pervasive, "localhost", "NODB", dest, false));
+            Assert.False(File.Exists(Path.Combine(dest, "NODB.zip")));
+
+            Assert.False(Sql.BackupDatabaseXML(DBProviderType.Pervasive, "localhost", "NODB", dest, false));
+            Assert.False(Sql.BackupDatabaseXML(DBProviderType.Pervasive, "localhost", "PLANT", Path.Combine(_root, "nofolder"), false));
+            Assert.False(Sql.BackupDatabaseXML(DBProviderType.MySql, "localhost", "PLANT", dest, false));
+        }
+
+        [Fact]
+        public void ValuesTakeTheDbTypeOfWhatTheyHold()
+        {
+            object value;
+            // Doubles, decimals and money keep their double value, so they go as doubles.
+            Assert.Equal(DbType.Double, 123456789.125.ConvertToDbType(out value));
+            Assert.Equal(123456789.125, value);
+            Assert.Equal(DbType.Double, 1234567.25m.ConvertToDbType(out value));
+            Assert.Equal(1234567.25, value);
+            Assert.Equal(DbType.Double, new SqlMoney(1234567.25m).ConvertToDbType(out value));
+            Assert.Equal(1234567.25, value);
+
+            // The Sql types give the value they hold, a null one DBNull.
+            Assert.Equal(DbType.Int32, new SqlInt32(42).ConvertToDbType(out value));
+            Assert.Equal(42, value);
+            Assert.Equal(DbType.Int32, new SqlByte(7).ConvertToDbType(out value));
+            Assert.Equal(7, value);
+            Assert.Equal(DbType.Double, new SqlDouble(2.5).ConvertToDbType(out value));
+            Assert.Equal(2.5, value);
+            Assert.Equal(DbType.Double, new SqlDecimal(12.25m).ConvertToDbType(out value));
+            Assert.Equal(12.25, value);
+            Assert.Equal(DbType.Int32, SqlInt32.Null.ConvertToDbType(out value));
+            Assert.Equal(DBNull.Value, value);
+            Assert.Equal(DbType.DateTime, new SqlDateTime(2024, 3, 5, 6, 7, 8).ConvertToDbType(out value));
+            Assert.Equal(new DateTime(2024, 3, 5, 6, 7, 8), value);
+            Assert.Equal(DbType.DateTime, SqlDateTime.Null.ConvertToDbType(out value));
+            Assert.Equal(DBNull.Value, value);
         }
     }
 }
