@@ -62,9 +62,11 @@ namespace ZendeLia.Tests
         /// <summary>A private field of frmMain.</summary>
         public static FieldInfo Field(string name) => typeof(frmMain).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
 
+        public string TagFile(string tag) => Path.Combine(_root, "hist", "pisrv", tag + ".csv");
+
         public void WriteFlow(double offset) => WriteTag("Flow", Enumerable.Range(0, 193).Select(i => (i / 4.0, (i / 4.0 + offset).ToString(CultureInfo.InvariantCulture), 192)).ToArray());
 
-        void WriteTag(string tag, params (double hour, string value, int quality)[] rows) => File.WriteAllLines(Path.Combine(_root, "hist", "pisrv", tag + ".csv"),
+        void WriteTag(string tag, params (double hour, string value, int quality)[] rows) => File.WriteAllLines(TagFile(tag),
             new[] { "UtcTimestamp,Value,OpcQuality" }.Concat(rows.Select(r => $"{D.AddHours(r.hour).ToUniversalTime():yyyy-MM-ddTHH:mm:ss.fffZ},{r.value},{r.quality}")));
 
         void Link(string tag, string par, bool hourly, Resolution res, SummaryType sum, bool auto, string last = null) => Exec("ALLMAXHISTORIAN",
@@ -236,6 +238,17 @@ namespace ZendeLia.Tests
             Assert.DoesNotContain(Data("Level"), r => r.Contains($"{Day}0600"));
             Assert.Empty(Data("Flow"));
             Assert.Equal(new[] { "", "", $"{Day}1000" }, LastDates());
+        }
+
+        [Fact]
+        public void AFailedHistorianReadIsReportedAndTheNextLinksAreStillCollected()
+        {
+            // A sample the historian cannot read makes the read of Flow fail.
+            File.AppendAllLines(_fx.TagFile("Flow"), new[] { "not a time,1,192" });
+            Collect(0, 2);
+            Assert.Empty(Data("Flow"));
+            Assert.Equal(2, Data("Level").Length);
+            Assert.StartsWith("Data collection error: ", Get<ToolStripStatusLabel>("tsslStatus").Text);
         }
 
         [Fact]

@@ -92,6 +92,7 @@ namespace ZendeLia
 
             string sqlStr = "";
             int iloop = 0;
+            Exception readError = null;
 
             // The UpdateProgressText and StepProgress events are raised from this worker thread.
             // Handlers that touch controls must marshal to the UI thread.
@@ -119,13 +120,15 @@ namespace ZendeLia
                 List<HistorianData> dataList;
                 try
                 {
-                    // An exception here ends the whole run, and the remaining links are skipped.
+                    // A failed read leaves this link with no values; the remaining links are still
+                    // collected, and the run then ends with the error.
                     dataList = _mainForm.Historian.GetValues(link.HistorianTag, link.StartDate, link.EndDate, link.Resolution, link.SummaryType);
                 }
                 catch (Exception ex)
                 {
                     HistorianLogger.WriteToLog(_mainForm.Historian.HistorianType, "Error in GetValues():  " + ex.ToString(), HistorianLogEntryType.Error);
-                    return;
+                    readError = ex;
+                    dataList = new List<HistorianData>();
                 }
 
                 sw.Stop();
@@ -405,6 +408,10 @@ namespace ZendeLia
                     StepProgress(null, new EventArgs());
                 }
             }
+
+            // RunWorkerCompleted receives it as Error.
+            if (readError != null)
+                throw readError;
         }
 
         /// <summary>

@@ -271,7 +271,7 @@ namespace ZendeLia
                 // A cancel the historian did not meet would empty the next run's first request.
                 Historian.ResetCancelFlag();
                 UpdateStatus();
-                tsslStatus.Text = e.Cancelled ? "Data collection cancelled" : "Data collection complete";
+                tsslStatus.Text = e.Error != null ? "Data collection error: " + e.Error.Message : e.Cancelled ? "Data collection cancelled" : "Data collection complete";
                 RefreshLinks();
             });
             UpdateStatus();
