@@ -326,8 +326,10 @@ namespace ZendeLia.Tests
                 MainWindowSetup.Link(HistorianTypeEnum.Wonderware, "Flow");
                 MainWindowSetup.Main(main =>
                 {
+                    DialogResult result = DialogResult.None;
                     Edit(main, f =>
                     {
+                        f.FormClosed += (s, e) => result = f.DialogResult;
                         Assert.Equal(("Flow", "localhost", "PLANT", MainWindowSetup.Flow.ToString(), "Hourly", 0, false),
                             (Find<TextBox>(f, "txtHistorianTag").Text, Find<ComboBox>(f, "cmbZendeLiaServer").Text, Find<ComboBox>(f, "cmbZendeLiaDatabase").Text,
                              Find<TextBox>(f, "txtZendeLiaFLP").Text, Find<ComboBox>(f, "cmbResolution").Text, Find<ComboBox>(f, "cmbSummaryType").SelectedIndex, Find<CheckBox>(f, "chkbxAutoCollect").Checked));
@@ -335,6 +337,8 @@ namespace ZendeLia.Tests
                         Find<CheckBox>(f, "chkbxAutoCollect").Checked = true;
                         Click(f, "btnSave");
                     });
+                    // The saved edit reaches the caller as OK.
+                    Assert.Equal(DialogResult.OK, result);
                     DataRow row = MainWindowSetup.Links().Rows.Cast<DataRow>().Single();
                     Assert.Equal(("Flow", "Influent", (int)SummaryType.Max, true), (row["HistorianTag"], row["LocName"], (int)row["SummaryType"], (bool)row["AutoCollect"]));
                     Assert.Equal((int)SummaryType.Max, Find<DataGridView>(main, "dgvLinks").Rows[0].Cells["SummaryType"].Value);

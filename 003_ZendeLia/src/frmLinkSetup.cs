@@ -26,7 +26,7 @@ namespace ZendeLia
         private string _prevDB = null;
         private ZendeLiaHelp _help;
         /// <summary>
-        /// Set to OK after a save. FormClosing applies it in New mode.
+        /// Set to OK after a save. FormClosing applies it.
         /// </summary>
         private DialogResult _dialogResult;
 
@@ -161,10 +161,9 @@ namespace ZendeLia
 
         private void frmLinkSetup_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // In New mode the result comes from _dialogResult, so the caller sees OK once any save
-            // has run during the session. Any result other than OK is reported as Cancel.
-            if (this._mode != LinkSetupMode.Edit)
-                this.DialogResult = this._dialogResult;
+            // The result comes from _dialogResult, so the caller sees OK once any save has run
+            // during the session. Any result other than OK is reported as Cancel.
+            this.DialogResult = this._dialogResult;
             if (this.DialogResult != DialogResult.OK)
                 this.DialogResult = DialogResult.Cancel;
         }
@@ -193,9 +192,12 @@ namespace ZendeLia
                 else
                     return base.ProcessCmdKey(ref msg, keyData);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
             // Escape and Enter are reported as handled so they do not reach the focused control.
-            // Any exception while handling them is dropped.
+            // Any exception while handling them is shown.
             return true;
         }
 
@@ -275,9 +277,12 @@ namespace ZendeLia
                         new ZendeLiaSqlParam("@summaryType", cmbSummaryType.SelectedIndex, System.Data.DbType.Int32, false), 
                         new ZendeLiaSqlParam("@autoCollect", chkbxAutoCollect.Checked, System.Data.DbType.Boolean, false));
                 }
-                // A failed write shows an error here.
+                // A failed write shows an error here and leaves the dialog as it is.
                 if (!sql.Execute(query, parms))
+                {
                     MessageBox.Show("Failed to save Link record to database.", "Save Failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
             }
 
             // New mode stays open so more links can be added. Clearing the F:L:P text disables
@@ -608,6 +613,7 @@ namespace ZendeLia
                                         List<string> LocalServer = _mainForm.ZendeLiaServers.ToList();
                                         LocalServer.Sort();
                                         this.cmbZendeLiaServer.Items.AddRange(LocalServer.ToArray());
+                                        this.cmbZendeLiaServer.Items.Add(_browseText);
                                     }
                                     cmbZendeLiaServer.SelectedIndex = cmbZendeLiaServer.FindString(server);
                                     cmbZendeLiaServer_SelectionChangeCommitted(null, new EventArgs());
@@ -747,6 +753,7 @@ namespace ZendeLia
                         }
                         else
                         {
+                            _mainForm.ZendeLiaFLPs.Remove(key);
                             List<FLP> MyList = new List<FLP>();
                             string query = "SELECT t1.FacDir, t2.FacName, LocName, ParName, ParDecimal, Hourly, LowerLimit," +
                                            "       UpperLimit, Protected FROM LP AS t1 INNER JOIN Facility AS t2 ON t2.Directory = t1.FacDir";
@@ -861,7 +868,7 @@ namespace ZendeLia
                                     {
                                         foreach (C1.Win.C1FlexGrid.Row row in frm.flexGrid.Rows)
                                         {
-                                            if (row["Facility"].Equals(data[0]) || row["Directory"].Equals(data[1]))
+                                            if (row["Facility"].Equals(data[0]) || row["Directory"].ToString().ToUpper().Equals(data[0]))
                                             {
                                                 if (row["Location"].Equals(data[1]) && row["Parameter"].Equals(data[2]))
                                                 {

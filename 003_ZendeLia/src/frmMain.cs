@@ -336,10 +336,9 @@ namespace ZendeLia
             if (dgvLinks.CurrentRow == null || !tsbtnEdit.Enabled)
                 return;
             int linkID = (int)((DataRowView)dgvLinks.CurrentRow.DataBoundItem)["LinkID"];
-            // Edit mode closes itself after a save and still reports Cancel, so the list is read again.
             using (frmLinkSetup frm = new frmLinkSetup(this, LinkSetupMode.Edit, linkID))
-                frm.ShowDialog(this);
-            RefreshLinks();
+                if (frm.ShowDialog(this) == DialogResult.OK)
+                    RefreshLinks();
         }
 
         private void tsbtnCollect_Click(object sender, EventArgs e)
