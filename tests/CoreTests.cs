@@ -34,6 +34,8 @@ namespace ZendeLia.Tests
             Assert.Equal(new DateTime(2024, 2, 29), "20240231".ToDateTime());
             Assert.Equal(DateTime.MaxValue.Date, "99999999".ToDateTime());
             Assert.Equal(default(DateTime), "2024031".ToDateTime());
+            // a short date whose month field holds a separator
+            Assert.Equal(default(DateTime), "03/15/24".ToDateTime());
             // link setup's date boxes hold dates in the system's date format
             Assert.Equal(new DateTime(2024, 3, 15), new DateTime(2024, 3, 15).ToString(StaticMembers.dateFormat).ToDateTime(false));
             Assert.Equal(default(DateTime), "not a date".ToDateTime(false));

@@ -155,9 +155,9 @@ namespace ZendeLia
                 if (DecimalPoint == 0 && theString[x] == '.')
                     DecimalPoint = HexString.Length;
 
-                // Only spaces, letters and digits are kept. Punctuation is skipped without ending
-                // the scan.
-                if (theString[x] == ' ' || char.IsLetterOrDigit(theString, x))
+                // Only spaces and ASCII letters and digits are kept. Punctuation and other
+                // characters are skipped without ending the scan.
+                if (theString[x] == ' ' || (theString[x] < 128 && char.IsLetterOrDigit(theString, x)))
                 {
                     HexString += theString[x];
 
@@ -242,8 +242,9 @@ namespace ZendeLia
                 if (int.TryParse(theString.Substring(4, 2), out value))
                     month = value.ValidateRange(1, 12);
 
-                // Clamp day to last day of month.
-                if (int.TryParse(theString.Substring(6, 2), out value))
+                // Clamp day to last day of month. Without a year and month the day stays 0, so the
+                // empty date is returned.
+                if (year > 0 && month > 0 && int.TryParse(theString.Substring(6, 2), out value))
                     day = value.ValidateRange(1, (year >= DateTime.MaxValue.Year && month == 12) ? 31 : new DateTime(year, month, 1).AddMonths(1).AddDays(-1).Day);
 
                 // Hour 24 is accepted here as the end-of-day marker handled below.
