@@ -64,7 +64,7 @@ namespace ZendeLia
                         if (logFileFSRead.Read(buffer, 0, buffer.Length) > 0)
                         {
                             logMessageMirror = System.Text.Encoding.ASCII.GetString(buffer);
-                            int firstLineStart = logMessageMirror.IndexOf(Environment.NewLine) + 1;
+                            int firstLineStart = logMessageMirror.IndexOf(Environment.NewLine) + Environment.NewLine.Length;
                             logMessageMirror = logMessageMirror.Substring(firstLineStart, Math.Max(0, logMessageMirror.LastIndexOf(Environment.NewLine) - firstLineStart)); //strip anything before the first and past the last newline so no partial lines are written
                         }
                     }
