@@ -271,7 +271,7 @@ namespace ZendeLia
                 // A cancel the historian did not meet would empty the next run's first request.
                 Historian.ResetCancelFlag();
                 UpdateStatus();
-                tsslStatus.Text = e.Cancelled ? "Data collection cancelled" : "Data collection complete";
+                tsslStatus.Text = e.Error != null ? "Data collection error: " + e.Error.Message : e.Cancelled ? "Data collection cancelled" : "Data collection complete";
                 RefreshLinks();
             });
             UpdateStatus();
@@ -336,10 +336,9 @@ namespace ZendeLia
             if (dgvLinks.CurrentRow == null || !tsbtnEdit.Enabled)
                 return;
             int linkID = (int)((DataRowView)dgvLinks.CurrentRow.DataBoundItem)["LinkID"];
-            // Edit mode closes itself after a save and still reports Cancel, so the list is read again.
             using (frmLinkSetup frm = new frmLinkSetup(this, LinkSetupMode.Edit, linkID))
-                frm.ShowDialog(this);
-            RefreshLinks();
+                if (frm.ShowDialog(this) == DialogResult.OK)
+                    RefreshLinks();
         }
 
         private void tsbtnCollect_Click(object sender, EventArgs e)
