@@ -246,7 +246,7 @@ namespace ZendeLia
         [DllImport("uxtheme.dll",CharSet=CharSet.Auto)]
         public static extern int GetCurrentThemeName(StringBuilder pszThemeFileName, int dwMaxNameChars, StringBuilder pszColorBuff, int dwMaxColorChars, StringBuilder pszSizeBuff, int cchMaxSizeChars);
 
-        [DllImport("uxtheme.dll")]
+        [DllImport("uxtheme.dll", CharSet=CharSet.Unicode)]
         public static extern int SetWindowTheme(System.IntPtr hWnd, string appname, string idlist);
         #endregion
     }
