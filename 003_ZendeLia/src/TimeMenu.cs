@@ -95,6 +95,8 @@ namespace ZendeLia
                 // above.
                 for (int i = 0; i <= 24; i++)
                 {
+                    // The submenus of the previous Show are released first.
+                    cmsMinute[i]?.Dispose();
                     cmsMinute[i] = new ZendeLiaContextMenuStrip(cms.Font, cms.ItemWidth, cms.ItemHeight);
                 }
 
@@ -140,7 +142,7 @@ namespace ZendeLia
         {
             // The current-time item carries seconds. Cutting them off lets Remove match a menu
             // entry for the same minute.
-            ts = new TimeSpan(ts.Hours, ts.Minutes, 0); // strip seconds and milliseconds for easier matching.
+            ts = new TimeSpan(ts.Days, ts.Hours, ts.Minutes, 0); // strip seconds and milliseconds for easier matching.
             // Removing before inserting moves a time already in the list to the front instead of
             // adding a duplicate.
             recent.Remove(ts);
