@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -92,6 +94,75 @@ namespace ZendeLia.Tests
                     f.Close();
                 });
                 Assert.Equal(1, clicks);
+            }
+        }
+
+        [Fact]
+        public void TimeMenuKeepsTheEndOfTheDayInItsRecentList()
+        {
+            var menu = new TimeMenu(null, 100, -1);
+            var chosen = new List<TimeSpan>();
+            menu.TimeMenuEvent += (s, e) => chosen.Add(e.time);
+            var items = ((ToolStripDropDown)MainWindowSetup.Priv(menu, "cms")).Items;
+            using (var form = new Form())
+                ShowDriven(form, f =>
+                {
+                    menu.Show(new Point(10, 10));
+                    ToolStripItem endOfDay = items[items.Count - 1];
+                    Assert.Equal("24:00", endOfDay.Text);
+                    endOfDay.PerformClick();
+                    menu.Show(new Point(10, 10));
+                    Assert.Equal("24:00", items[0].Text);
+                    items[0].PerformClick();
+                    items[0].Owner.Hide();
+                    f.Close();
+                });
+            Assert.Equal(new[] { TimeSpan.FromDays(1), TimeSpan.FromDays(1) }, chosen);
+        }
+
+        [Fact]
+        public void ToolStripOkKeepsTheDialogOpenWhileAFieldIsInvalidAndTellsItemClickedSubscribers()
+        {
+            using (var form = new Form())
+            {
+                // A field that accepts whole numbers only, and the built-in OK button.
+                var box = new TextBox { Top = 40 };
+                box.Validating += (s, e) => e.Cancel = !int.TryParse(box.Text, out int n);
+                var strip = new ZendeLiaToolStrip();
+                strip.Items.Add(new ToolStripButton("OK") { Name = "btnOk" });
+                form.Controls.Add(box);
+                form.Controls.Add(strip);
+                var clicked = new List<string>();
+                strip.ItemClicked += (s, e) => clicked.Add(e.ClickedItem.Name);
+                bool keptOpen = false;
+                Assert.Equal(DialogResult.OK, ShowDriven(form, f =>
+                {
+                    box.Text = "ten";
+                    ClickButton(f, "btnOk");
+                    keptOpen = f.Visible && f.DialogResult == DialogResult.None;
+                    box.Text = "10";
+                    ClickButton(f, "btnOk");
+                }));
+                Assert.True(keptOpen);
+                Assert.Equal(new[] { "btnOk", "btnOk" }, clicked);
+            }
+        }
+
+        [Fact]
+        public void StatusStripSetToTheStaticMarkerNoLongerShowsTheOldText()
+        {
+            using (var form = new Form())
+            {
+                var strip = new ZendeLiaToolStrip { ZendeLia_IsStatus = true };
+                form.Controls.Add(strip);
+                ShowDriven(form, f =>
+                {
+                    strip.ZendeLia_StatusText = "Select date";
+                    strip.ZendeLia_StatusText = "_static_";
+                    f.Close();
+                });
+                Assert.DoesNotContain(strip.Items.OfType<ToolStripControlHost>(), h => h.Control.Text == "Select date");
+                Assert.Contains(strip.Items.OfType<ToolStripControlHost>(), h => h.Control is Label);
             }
         }
     }

@@ -56,12 +56,13 @@ namespace ZendeLia
                 if (!DesignMode && _IsStatus) 
                 {
                     // The marker value "_static_" swaps the host for a plain Label with empty
-                    // text. The new host is not added to Items here; StatusLayout adds it on its
-                    // next run.
+                    // text. The old host leaves Items here, and StatusLayout adds the new one.
                     if ("_static_".Equals(value))
                     {
+                        Items.Remove(_status);
                         _status = new ToolStripControlHost(new Label());
                         _status.Text = string.Empty;
+                        StatusLayout();
                     }
                     else
                     {
@@ -126,6 +127,7 @@ namespace ZendeLia
 
         protected override void OnItemClicked(ToolStripItemClickedEventArgs e)
         {
+            base.OnItemClicked(e);
             // A built-in dialog button that closes the form does not raise Click.
             if (!((e.ClickedItem is ToolStripButton) && ((ToolStripButton)e.ClickedItem).DefaultClick()))
                 OnClick(e);

@@ -43,9 +43,10 @@ namespace ZendeLia
                             var form = bar.FindForm();
                             if (form != null)
                             {
-                                // Children are validated first, but the dialog result is set and
-                                // the form closed even when validation fails.
-                                form.ValidateChildren();
+                                // Children are validated first. OK and Yes leave the form open
+                                // while validation fails; No and Cancel close it all the same.
+                                if (!form.ValidateChildren() && (theItem.Name == "btnOk" || theItem.Name == "btnYes"))
+                                    return true;
                                 switch (theItem.Name)
                                 {
                                     case "btnOk":
