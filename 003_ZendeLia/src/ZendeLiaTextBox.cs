@@ -24,6 +24,10 @@ namespace ZendeLia
         private ZendeLiaTextBoxMode _Mode;
         private bool _displayHourly;
         private bool _enableButton = true;
+        /// <summary>
+        /// The parent whose Paint this box listens to.
+        /// </summary>
+        private Control _paintParent;
         #endregion Variables
         #region Properties
 
@@ -125,20 +129,26 @@ namespace ZendeLia
             ModeChanged();
             _Tbox.BorderStyle = BorderStyle.None;
 
-            // The Text binding is added only once, because OnCreateControl can run again when the
-            // handle is recreated.
+            // The Text binding and the handlers are added only once, because OnCreateControl can
+            // run again when the handle is recreated.
             if (_Tbox.DataBindings.OfType<Binding>().Count(x => x.PropertyName.Equals("Text")) == 0)
+            {
                 _Tbox.DataBindings.Add("Text", this, "Text");
 
-            Validating += _Tbox_Validating;
-            _Tbox.TextChanged += _Tbox_TextChanged;
-            _Tbox.Validating += _Tbox_Validating;
+                Validating += _Tbox_Validating;
+                _Tbox.TextChanged += _Tbox_TextChanged;
+                _Tbox.Validating += _Tbox_Validating;
+            }
 
             base.OnCreateControl();
         }
 
         protected override void OnParentChanged(EventArgs e)
         {
+            if (_paintParent != null)
+                _paintParent.Paint -= ZendeLiaTextBox_PaintNeeded;
+
+            _paintParent = Parent;
             if (Parent != null)
                 Parent.Paint += ZendeLiaTextBox_PaintNeeded;
 
@@ -233,8 +243,8 @@ namespace ZendeLia
                 if (!e.ClipRectangle.IsEmpty)
                 {
                     // The button is 17 pixels wide and sits 21 pixels from the right edge,
-                    // spanning only the clipped height.
-                    var r1 = new Rectangle((Width - (17 + 4)), e.ClipRectangle.Y, 17, e.ClipRectangle.Height);
+                    // spanning the full height; drawing stays inside the clip.
+                    var r1 = new Rectangle((Width - (17 + 4)), 0, 17, ClientSize.Height);
                     if (_Mode == ZendeLiaTextBoxMode.ButtonClickDropDown
                         && VisualStyleRenderer.IsSupported
                         && VisualStyleRenderer.IsElementDefined(VisualStyleElement.ToolBar.SplitButtonDropDown.Normal))
@@ -300,9 +310,8 @@ namespace ZendeLia
 
         protected override void OnMouseClick(MouseEventArgs e)
         {
-            // The click area here starts at Width - 18, which differs from the Width - 21 used to
-            // detect hover.
-            if (_enableButton && _Mode != ZendeLiaTextBoxMode.Normal && _Mode != ZendeLiaTextBoxMode.Password && e.X > Width - 18)
+            // The click area starts at Width - 21, the same as the one used to detect hover.
+            if (_enableButton && _Mode != ZendeLiaTextBoxMode.Normal && _Mode != ZendeLiaTextBoxMode.Password && e.X > Width - (17 + 4))
             {
                 // A subscribed handler replaces the built-in calendar completely; the calendar
                 // opens only when nothing is subscribed.
