@@ -20,7 +20,7 @@ namespace ZendeLia
         /// &nbsp; hh / h is replaced by the hour<br />
         /// &nbsp; mm / m is replaced by the minute<br />
         /// &nbsp; t / tt is the AM / PM designator, only valid with TimeOfDay flag set<br />
-        /// &nbsp; With TimeOfDay set, zero is written as 12:00 AM and a full day as 24:00 (or 12:00 AM when a designator is used).<br />
+        /// &nbsp; With TimeOfDay set, zero is written as 00:00 and a full day as 24:00 (both 12:00 AM when a designator is used).<br />
         /// &nbsp; Without TimeOfDay, the value is written as total hours and minutes.<br />
         /// </remarks>
         public static string ToString(this TimeSpan ts, string Format, bool TimeOfDay)
@@ -37,9 +37,15 @@ namespace ZendeLia
             // before "t", or "hh" would become "1212".
             if (TimeOfDay)
             {
-                // A midnight timespan in AM/PM formats understood to be "12:00 A".
+                // A midnight timespan in AM/PM formats understood to be "12:00 A", in 24 hour
+                // formats "00:00".
                 if (ts.TotalMinutes == 0.0D)
-                    return theFormat.ToLower().Replace("hh", "12").Replace("mm", "00").Replace("h", "12").Replace("m", "0").Replace("tt", "AM").Replace("t", "A");
+                {
+                    if (theFormat.Contains('t'))
+                        return theFormat.ToLower().Replace("hh", "12").Replace("mm", "00").Replace("h", "12").Replace("m", "0").Replace("tt", "AM").Replace("t", "A");
+                    else
+                        return theFormat.ToLower().Replace("hh", "00").Replace("mm", "00").Replace("h", "0").Replace("m", "0");
+                }
 
                 // A midnight timespan in 24 hour format understood to be "24:00".
                 if (ts.TotalMinutes == 1440.0D)
