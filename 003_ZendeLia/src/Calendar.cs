@@ -346,6 +346,8 @@ namespace ZendeLia
                 }
             }
 
+            // The designer attached this handler already; it is taken off first so it runs once.
+            monthCalendar1.MouseDown -= new System.Windows.Forms.MouseEventHandler(this.monthCalendar1_MouseDown);
             monthCalendar1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.monthCalendar1_MouseDown);
 
             tbTime.Visible = Type != DateType.Date;
@@ -385,6 +387,8 @@ namespace ZendeLia
                     }
                 }
 
+                // The constructor attached this handler already; it is taken off first so it runs once.
+                monthCalendar2.MouseDown -= new System.Windows.Forms.MouseEventHandler(this.monthCalendar2_MouseDown);
                 monthCalendar2.MouseDown += new System.Windows.Forms.MouseEventHandler(this.monthCalendar2_MouseDown);
                 tbTime2.Visible = Type != DateType.Date;
                 if (Type != DateType.Date)
