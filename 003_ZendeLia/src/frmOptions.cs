@@ -149,7 +149,11 @@ namespace ZendeLia
             return base.ProcessCmdKey(ref msg, keyData);
         }
       }
-      catch { }
+      catch (Exception ex)
+      {
+        HistorianLogger.WriteToLog(_mainForm.Historian.HistorianType, "Error processing a key in frmOptions:  " + ex.ToString(), HistorianLogEntryType.Error);
+        return false;
+      }
       // Escape counts as handled, so no beep sounds. Other keys return the base result.
       return true; // This suppresses the windows ding
     }
@@ -186,10 +190,11 @@ namespace ZendeLia
       Ping pingServer = new Ping();
       try
       {
-        // Only an exception fails validation, such as a host name that cannot be resolved. A 3000
-        // ms timeout returns a reply instead of throwing, so it still passes and the name is
-        // saved.
+        // An exception, such as a host name that cannot be resolved, fails validation, and so
+        // does a reply other than Success, such as the 3000 ms timeout.
         PingReply reply = pingServer.Send(this.atbServer.InnerBox.Text, 3000);
+        if (reply.Status != IPStatus.Success)
+          throw new PingException(reply.Status.ToString());
       }
       catch (Exception)
       {
@@ -197,6 +202,10 @@ namespace ZendeLia
         this.errorProvider.SetError(this.atbServer, "Cannot ping the server");
 
         return;
+      }
+      finally
+      {
+        pingServer.Dispose();
       }
 
       string registryKey = String.Format(StaticMembers.regkeyHistorianOptions, _mainForm.Historian.HistorianType);
