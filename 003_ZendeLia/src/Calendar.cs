@@ -309,11 +309,13 @@ namespace ZendeLia
 
             help.SetHelpKeyword(this, "Calendar.htm");
 
-            // The window icon is built from a DevExpress 16x16 image through GetHicon.
-            base.Icon = Icon.FromHandle(
-                    new Bitmap(DevExpress.Images.ImageResourceCache.Default.GetImageById("calendar", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.Png)).
-                        GetHicon()
-                );
+            // The window icon is built from a DevExpress 16x16 image through GetHicon. The icon is
+            // copied, so the bitmap and the icon handle are released.
+            Bitmap windowIcon = new Bitmap(DevExpress.Images.ImageResourceCache.Default.GetImageById("calendar", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.Png));
+            System.IntPtr hIcon = windowIcon.GetHicon();
+            base.Icon = (Icon)Icon.FromHandle(hIcon).Clone();
+            NativeMethods.DestroyIcon(hIcon);
+            windowIcon.Dispose();
 
             toolStrip.ZendeLia_StatusText = this.Range ? "Select date range" : "Select date";
 

@@ -208,6 +208,9 @@ namespace ZendeLia
 
 
         [DllImport("user32.dll")]
+        public static extern bool DestroyIcon(System.IntPtr hIcon);
+
+        [DllImport("user32.dll")]
         public static extern bool EnumThreadWindows(int tid, EnumThreadWndProc callback, System.IntPtr lp);
 
         [DllImport("user32.dll")]

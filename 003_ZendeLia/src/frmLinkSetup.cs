@@ -64,10 +64,16 @@ namespace ZendeLia
 
         private void frmLinkSetup_Load(object sender, EventArgs e)
         {
+            System.Drawing.Bitmap windowIcon;
             if (_mode == LinkSetupMode.New)
-                this.Icon = System.Drawing.Icon.FromHandle(new System.Drawing.Bitmap(DevExpress.Images.ImageResourceCache.Default.GetImageById("add", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.Office2013)).GetHicon());
+                windowIcon = new System.Drawing.Bitmap(DevExpress.Images.ImageResourceCache.Default.GetImageById("add", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.Office2013));
             else
-                this.Icon = System.Drawing.Icon.FromHandle(new System.Drawing.Bitmap(DevExpress.Images.ImageResourceCache.Default.GetImageById("edit", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.DevAV)).GetHicon());
+                windowIcon = new System.Drawing.Bitmap(DevExpress.Images.ImageResourceCache.Default.GetImageById("edit", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.DevAV));
+            // The icon is copied, so the bitmap and the icon handle are released.
+            IntPtr hIcon = windowIcon.GetHicon();
+            this.Icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hIcon).Clone();
+            NativeMethods.DestroyIcon(hIcon);
+            windowIcon.Dispose();
 
             _help.SetHelpKeyword(this, "Link_Setup.htm");
             btnSave.Image = DevExpress.Images.ImageResourceCache.Default.GetImageById("save", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.Office2013);

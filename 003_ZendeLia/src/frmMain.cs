@@ -300,7 +300,12 @@ namespace ZendeLia
 
         private void frmMain_Load(object sender, EventArgs e)
         {
-            this.Icon = System.Drawing.Icon.FromHandle(Resources.HistorianApp_16x.GetHicon());
+            using (System.Drawing.Bitmap windowIcon = Resources.HistorianApp_16x)
+            {
+                IntPtr hIcon = windowIcon.GetHicon();
+                this.Icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(hIcon).Clone();
+                NativeMethods.DestroyIcon(hIcon);
+            }
             RefreshLinks();
             if (AutoLogin)
                 Login();

@@ -91,7 +91,11 @@ namespace ZendeLia
     private void frmOptions_Load(object sender, EventArgs e)
     {
       Bitmap windowsIcon = new Bitmap(ImageResourceCache.Default.GetImageById("properties", DevExpress.Utils.Design.ImageSize.Size16x16, DevExpress.Utils.Design.ImageType.Office2013));
-      this.Icon = Icon.FromHandle(windowsIcon.GetHicon());
+      // The icon is copied, so the bitmap and the icon handle are released.
+      IntPtr hIcon = windowsIcon.GetHicon();
+      this.Icon = (Icon)Icon.FromHandle(hIcon).Clone();
+      NativeMethods.DestroyIcon(hIcon);
+      windowsIcon.Dispose();
 
       _help.SetHelpKeyword(this, "Historian_Options.htm");
 

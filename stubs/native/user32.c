@@ -2,6 +2,8 @@
    App.config dllmap), plus the kernel32 thread id CenterWinDialog uses (weak, so a kernel32
    stand-in may define it instead). The windows are Mono's own, not Win32 windows:
    class longs are kept in a table per window handle and thread window lists are empty. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -42,6 +44,13 @@ int SetClassLong(void *hwnd, int index, int value)
 
 /* Mono's windows are not reachable from here: nothing is shown or restored; "not previously visible". */
 int ShowWindow(void *hwnd, int cmd) { return 0; }
+
+/* An icon handle from Mono's Bitmap.GetHicon is a libgdiplus image, so it is freed as one. */
+int DestroyIcon(void *icon)
+{
+    int (*dispose)(void *) = (int (*)(void *))dlsym(RTLD_DEFAULT, "GdipDisposeImage");
+    return dispose && dispose(icon) == 0;
+}
 
 /* No Win32 windows belong to the thread, so the callback is never called. */
 int EnumThreadWindows(int tid, int (*cb)(void *, void *), void *lp) { return 1; }
