@@ -273,11 +273,11 @@ namespace ZendeLia {
 
     public void WriteValues(string TagName, Dictionary<DateTime, object> DatedValues) {
       if (_requestCancel) {
-        string msg = $"Call to WriteValues() cancelled by user.";
+        string msg = "Call to WriteValues() cancelled by user.";
         HistorianLogger.WriteToLog(HistorianType, msg, HistorianLogEntryType.Information);
       }
-      else if (!(IsConnected())) {
-        string msg = $"Call to WriteValues() cannot succeed, no connection to server.";
+      else if (!IsConnected()) {
+        string msg = "Call to WriteValues() cannot succeed, no connection to server.";
         HistorianLogger.WriteToLog(HistorianType, msg, HistorianLogEntryType.Warning);
       }
       else if (GetTagInfo(TagName).Count == 0) {
@@ -288,7 +288,7 @@ namespace ZendeLia {
       if (!string.IsNullOrEmpty(TagName) && DatedValues.Count > 0 && IsConnected()) {
         if (_requestCancel) {
           ResetCancelFlag();
-          string msg = $"Call to WriteValues() cancelled by user.";
+          string msg = "Call to WriteValues() cancelled by user.";
           HistorianLogger.WriteToLog(HistorianType, msg, HistorianLogEntryType.Information);
           return;
         }
@@ -298,7 +298,7 @@ namespace ZendeLia {
             foreach (KeyValuePair<DateTime, object> dVal in DatedValues) {
               if (_requestCancel) {
                 ResetCancelFlag();
-                string msg = $"Call to WriteValues() cancelled by user.";
+                string msg = "Call to WriteValues() cancelled by user.";
                 HistorianLogger.WriteToLog(HistorianType, msg, HistorianLogEntryType.Information);
                 return;
               }
