@@ -135,25 +135,25 @@ namespace ZendeLia
 
             _histAccess = new HistorianAccess();
 
-            HistorianConnectionArgs _args = new HistorianConnectionArgs();
+            HistorianConnectionArgs connectionArgs = new HistorianConnectionArgs();
 
-            _args.ServerName = Server;
-            _args.UserName = (Username == null) ? "" : Username.Decrypt();
-            _args.Password = (Password == null) ? "" : Password.Decrypt();
+            connectionArgs.ServerName = Server;
+            connectionArgs.UserName = (Username == null) ? "" : Username.Decrypt();
+            connectionArgs.Password = (Password == null) ? "" : Password.Decrypt();
 
             // A blank or missing user name switches to Windows integrated security. The empty
             // password is then not used.
-            _args.IntegratedSecurity = (string.IsNullOrWhiteSpace(_args.UserName));
+            connectionArgs.IntegratedSecurity = string.IsNullOrWhiteSpace(connectionArgs.UserName);
 
-            _args.ConnectionType = HistorianConnectionType.Process;
-            _args.ReadOnly = false;
-            _args.PacketTimeout = 1000;
-            _args.UseArchestrAUser = false;
+            connectionArgs.ConnectionType = HistorianConnectionType.Process;
+            connectionArgs.ReadOnly = false;
+            connectionArgs.PacketTimeout = 1000;
+            connectionArgs.UseArchestrAUser = false;
 
-            string logMessage = string.Format("Attempting connection to '{0}' for user '{1}'.", Server, _args.UserName);
+            string logMessage = string.Format("Attempting connection to '{0}' for user '{1}'.", Server, connectionArgs.UserName);
             HistorianLogger.WriteToLog(HistorianType, logMessage, HistorianLogEntryType.Information);
 
-            if (_histAccess.OpenConnection(_args, out _lastError))
+            if (_histAccess.OpenConnection(connectionArgs, out _lastError))
             {
                 TimeSpan connectionTimeout = new TimeSpan();
                 // Polls the connection status once per second until it stops pending. The loop
@@ -229,20 +229,20 @@ namespace ZendeLia
 
             // Success is judged only by the error type stored in _lastError. A failed
             // server-version request after connecting does not change the result.
-            return _lastError.ErrorType == HistorianAccessError.ErrorTypeValue.NoError ? true : false;
+            return _lastError.ErrorType == HistorianAccessError.ErrorTypeValue.NoError;
         }
 
         public bool Disconnect()
         {
-            // This local variable hides the field, so Disconnect never changes what LastError
-            // reports. The return value reflects only CloseConnection and the status check.
-            HistorianAccessError _lastError = new HistorianAccessError();
+            // Disconnect keeps its own error, so it never changes what LastError reports. The return
+            // value reflects only CloseConnection and the status check.
+            HistorianAccessError closeError = new HistorianAccessError();
 
             try
             {
                 if (_histAccess != null)
                 {
-                    _histAccess.CloseConnection(out _lastError);
+                    _histAccess.CloseConnection(out closeError);
 
                     GetStatus();
 
@@ -272,7 +272,7 @@ namespace ZendeLia
                 return false;
             }
 
-            return _lastError.ErrorType == HistorianAccessError.ErrorTypeValue.NoError ? true : false;
+            return closeError.ErrorType == HistorianAccessError.ErrorTypeValue.NoError;
         }
 
         public bool IsConnected()
@@ -359,8 +359,8 @@ namespace ZendeLia
 
             GetStatus();
 
-            // A cancel pending on entry ends the call with an empty list. Line 537 then clears the
-            // flag, so the next call runs normally.
+            // A cancel pending on entry ends the call with an empty list. The reset at the end then
+            // clears the flag, so the next call runs normally.
             if (_requestCancel)
             {
                 string logMessage = "Call to GetValues() cancelled by user.";
@@ -456,13 +456,13 @@ namespace ZendeLia
                                             // Daily (1440-minute) rows are stamped with the window
                                             // start, so a day's value carries its own date. All
                                             // other resolutions use the window end.
-                                            data.Date = ((int)Resolution == 1440) ? query.QueryResult.StartDateTime.ToLocalTime() : query.QueryResult.EndDateTime.ToLocalTime();
+                                            data.Date = (Resolution == Resolution.Daily) ? query.QueryResult.StartDateTime.ToLocalTime() : query.QueryResult.EndDateTime.ToLocalTime();
 
                                             // A stamp on .000 moves to .001 and one on .999 moves
                                             // to .002. Either way it lands just past the boundary.
                                             // For example, 10:59:59.999 becomes 11:00:00.001, so
                                             // it sorts after the hour it closes.
-                                            if ((int)Resolution != 1440)
+                                            if (Resolution != Resolution.Daily)
                                             {
                                                 if (data.Date.Millisecond == 0)
                                                 {
@@ -489,7 +489,7 @@ namespace ZendeLia
                                 }
                                 else
                                 {
-                                    string logMessage = string.Format("Call to StartQuery() failed for summary 'None' in GetValues().");
+                                    string logMessage = "Call to StartQuery() failed for summary 'None' in GetValues().";
                                     HistorianLogger.WriteToLog(HistorianType, logMessage, HistorianLogEntryType.Error);
                                 }
                             }
@@ -535,9 +535,9 @@ namespace ZendeLia
                                         HistorianData data = new HistorianData();
                                         // The same stamping rule as the raw branch applies, so raw
                                         // and summary results line up on the same timestamps.
-                                        data.Date = ((int)Resolution == 1440) ? query.QueryResult.StartDateTime.ToLocalTime() : query.QueryResult.EndDateTime.ToLocalTime();
+                                        data.Date = (Resolution == Resolution.Daily) ? query.QueryResult.StartDateTime.ToLocalTime() : query.QueryResult.EndDateTime.ToLocalTime();
 
-                                        if ((int)Resolution != 1440)
+                                        if (Resolution != Resolution.Daily)
                                         {
                                             if (data.Date.Millisecond == 0)
                                             {
