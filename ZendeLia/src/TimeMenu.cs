@@ -46,7 +46,7 @@ namespace ZendeLia
                 coordinates = System.Windows.Forms.Cursor.Position;
             }
 
-            int iPeriods = this.iPeriods;
+            int periods = this.iPeriods;
 
             // The period count is chosen per call from the keys held when Show runs. Shift gives
             // 96 periods (every 15 minutes), Ctrl+Shift gives 1440 (every minute). The iPeriods
@@ -55,11 +55,11 @@ namespace ZendeLia
             {
                 if ((Control.ModifierKeys & Keys.Control) == Keys.Control)
                 {
-                    iPeriods = 24 * 60; // Set as many periods as there are minutes in a day.
+                    periods = 24 * 60; // Set as many periods as there are minutes in a day.
                 }
                 else
                 {
-                    iPeriods = 24 * 4; // Set periods for every 15 minutes
+                    periods = 24 * 4; // Set periods for every 15 minutes
                 }
             }
 
@@ -77,13 +77,13 @@ namespace ZendeLia
             cms.Items.Add(tsCurrent.ToString(null, true), null, this.cms_Click).Tag = tsCurrent;
             cms.Items.Add(new ToolStripSeparator());
 
-            if (iPeriods == 24) // one per hour
+            if (periods == 24) // one per hour
             {
-                for (int i = 0; i < iPeriods; i++)
+                for (int i = 0; i < periods; i++)
                 {
                     // Items are period ends, not starts. With 24 periods, i = 0 gives 60 minutes
                     // (1:00) and i = 23 gives 24:00.
-                    int mins = (i + 1) * (24 * 60 / iPeriods);
+                    int mins = (i + 1) * (24 * 60 / periods);
                     TimeSpan ts = new TimeSpan(mins / 60, mins % 60, 0);
                     cms.Items.Add(ts.ToString(null, true), null, this.cms_Click).Tag = ts;
                 }
@@ -100,21 +100,21 @@ namespace ZendeLia
                     cmsMinute[i] = new ZendeLiaContextMenuStrip(cms.Font, cms.ItemWidth, cms.ItemHeight);
                 }
 
-                for (int i = 0; i < iPeriods; i++)
+                for (int i = 0; i < periods; i++)
                 {
-                    // The step is 1440 / iPeriods in whole minutes. With 96 periods, i = 3 gives
+                    // The step is 1440 / periods in whole minutes. With 96 periods, i = 3 gives
                     // 60 minutes and submenu (4 * 24) / 96 = 1, so 1:00 opens the hour-1 list. i =
                     // 95 lands in submenu 24.
-                    int mins = (i + 1) * (24 * 60 / iPeriods);  // Convert i periods to a time-based period in minutes.
+                    int mins = (i + 1) * (24 * 60 / periods);  // Convert i periods to a time-based period in minutes.
                     TimeSpan ts = new TimeSpan(mins / 60, mins % 60, 0);  // Take minutes and break up into 'Xhr:YYm' format.
                     // Add item to the correct hour submenu.
-                    cmsMinute[(i + 1) * 24 / iPeriods].Items.Add(ts.ToString(null, true), null, this.cms_Click).Tag = ts;
+                    cmsMinute[(i + 1) * 24 / periods].Items.Add(ts.ToString(null, true), null, this.cms_Click).Tag = ts;
                 }
                 for (int i = 0; i <= 24; i++)
                 {
-                    ToolStripMenuItem tsmi_tmp = new ToolStripMenuItem(new TimeSpan(i, 0, 0).ToString(null, true));  // Create hour submenus.
-                    tsmi_tmp.DropDown = cmsMinute[i];
-                    cms.Items.Add(tsmi_tmp);
+                    ToolStripMenuItem hourItem = new ToolStripMenuItem(new TimeSpan(i, 0, 0).ToString(null, true));  // Create hour submenus.
+                    hourItem.DropDown = cmsMinute[i];
+                    cms.Items.Add(hourItem);
                 }
             }
 
