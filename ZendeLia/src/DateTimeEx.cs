@@ -253,8 +253,8 @@ namespace ZendeLia
         {
             // Integer division truncates, so with Minute 15 a time at :47 becomes :45. Seconds and
             // milliseconds are cleared, and Minute 0 throws DivideByZeroException.
-            var iTime = dt.Minute / Minute * Minute;
-            return new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, iTime, 0, 0);
+            var roundedMinute = dt.Minute / Minute * Minute;
+            return new DateTime(dt.Year, dt.Month, dt.Day, dt.Hour, roundedMinute, 0, 0);
         }
 
         /// <summary>
