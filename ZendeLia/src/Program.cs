@@ -11,11 +11,11 @@ namespace ZendeLia
         [STAThread]
         private static void Main()
         {
-            bool found;
+            bool createdNew;
             // A named mutex keyed on the assembly name. A second copy exits without showing
             // anything.
-            Mutex gotAccess = new Mutex(true, Assembly.GetExecutingAssembly().FullName, out found);
-            if (!found)
+            Mutex mutex = new Mutex(true, Assembly.GetExecutingAssembly().FullName, out createdNew);
+            if (!createdNew)
             {
                 return;
             }
@@ -24,7 +24,7 @@ namespace ZendeLia
             Application.Run(new frmMain());
             // Keeps the mutex reachable until Run returns, so it is not collected and released
             // early.
-            GC.KeepAlive(gotAccess);
+            GC.KeepAlive(mutex);
 
         }
     }
