@@ -244,19 +244,19 @@ namespace ZendeLia
 
         private void StartCollection(DataTable Links, bool IsAutoCollect, Func<DataRow, DateTime> StartDate, DateTime EndDate)
         {
-            List<LinkInfo> links = LinkInfo.DataTableToInfoList(Links);
-            if (links.Count == 0)
+            List<LinkInfo> linkInfos = LinkInfo.DataTableToInfoList(Links);
+            if (linkInfos.Count == 0)
                 return;
             // The list keeps the row order, so each link takes its dates from its own row.
-            for (int i = 0; i < links.Count; i++)
+            for (int i = 0; i < linkInfos.Count; i++)
             {
-                links[i].StartDate = StartDate(Links.Rows[i]);
-                links[i].EndDate = EndDate;
+                linkInfos[i].StartDate = StartDate(Links.Rows[i]);
+                linkInfos[i].EndDate = EndDate;
             }
 
-            tspbProgress.Maximum = links.Count;
+            tspbProgress.Maximum = linkInfos.Count;
             tspbProgress.Value = 0;
-            _engine = new DataCollectionEngine(this, links, IsAutoCollect);
+            _engine = new DataCollectionEngine(this, linkInfos, IsAutoCollect);
             // These two are raised on the worker thread.
             _engine.UpdateProgressText += (s, e) => this.InvokeEx(f => tsslStatus.Text = e.LinkInfo == null ? e.ProgressText : string.Format("{0} ({1})", e.ProgressText, e.LinkInfo.HistorianTag));
             _engine.StepProgress += (s, e) => this.InvokeEx(f => tspbProgress.PerformStep());
