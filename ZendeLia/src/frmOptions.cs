@@ -280,13 +280,10 @@ namespace ZendeLia
 
     private void nupdnMinsTillLockout_ValueChanged(object sender, EventArgs e)
     {
-      int lockoutTimer = 0;
-
       try
       {
         // With a range of 1 to 60 and no decimal places, the value always fits in an Int32.
-        lockoutTimer = Convert.ToInt32(nupdnLockoutTimer.Value);
-        _mainForm.LockoutMinutes = lockoutTimer;
+        _mainForm.LockoutMinutes = Convert.ToInt32(nupdnLockoutTimer.Value);
       }
       catch (Exception ex)
       {
