@@ -367,7 +367,7 @@ namespace ZendeLia
                         success = false;
                         if (ShowErrors)
                             MessageBox.Show(
-                                string.Concat("Error creating destination directory for backup:") +
+                                "Error creating destination directory for backup:" +
                                 $"\n\n{e}", "Backup Failed", MessageBoxButtons.OK, MessageBoxIcon.Error
                             );
                     }
@@ -1114,7 +1114,7 @@ namespace ZendeLia
 
 			if (ProviderType == DBProviderType.Pervasive)
 			{
-				dbList = new Pervasive().GetDbNames(ServerName).Cast<string>().ToList();
+				dbList = new Pervasive().GetDbNames(ServerName).ToList();
 			}
 			else
 			{
@@ -1328,7 +1328,7 @@ namespace ZendeLia
 									// Quotes are doubled here too, so the DataTable filter
 									// expression stays well formed.
 									DataRow[] rows = dt.Select(string.Format("name = '{0}'", fieldName?.Replace("'", "''")));
-									return rows.Length > 0 ? true : false;
+									return rows.Length > 0;
 								}
 
 							}
@@ -1429,9 +1429,8 @@ namespace ZendeLia
 								conn.Open();
 								connected = true;
 							}
-							catch (Exception e)
+							catch (Exception)
 							{
-								var message = e.Message;
 							}
 						});
 						thread.IsBackground = true;
