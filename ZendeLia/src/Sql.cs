@@ -193,9 +193,9 @@ namespace ZendeLia
 						break;
 					case DBProviderType.SQLite:
 						// DbPath is already absolute. Path.Combine returns its second argument
-						// unchanged when that argument is rooted, so f equals DbPath.
-						var f = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), DbPath);
-						connStr.Add("Data Source", f);
+						// unchanged when that argument is rooted, so dbFile equals DbPath.
+						var dbFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), DbPath);
+						connStr.Add("Data Source", dbFile);
 						connStr.Add("Version", 3);
 						break;
 					}
@@ -222,11 +222,11 @@ namespace ZendeLia
 					}
 
 				}
-				catch(DbException dnee)
+				catch(DbException dbException)
 				{
-					_lastError = dnee;
+					_lastError = dbException;
 					if (_showErrors)
-						MessageBox.Show(string.Format("DbException occurred while connecting to database '{0}': {1}", _dbName, dnee), "Could not connect to database.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+						MessageBox.Show(string.Format("DbException occurred while connecting to database '{0}': {1}", _dbName, dbException), "Could not connect to database.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				}
 				catch(Exception e)
 				{
@@ -1120,19 +1120,19 @@ namespace ZendeLia
 			{
 
 				string query = "";
-				string dbNameFriendly = "";
+				string systemDbName = "";
 				string fieldName = "";
 
 				switch (ProviderType)
 				{
 				case DBProviderType.SqlServer:
-					dbNameFriendly = "master";
+					systemDbName = "master";
 					fieldName = "name";
 					// System databases and databases whose state is not 0 (ONLINE) are excluded.
 					query = @"SELECT [name] FROM sys.databases WHERE [name] NOT IN ('master', 'tempdb', 'model', 'msdb') AND [state] = 0";
 					break;
 				case DBProviderType.MySql:
-					dbNameFriendly = "information_schema";
+					systemDbName = "information_schema";
 					fieldName = "Database";
 					query = "show databases;";
 					break;
@@ -1143,7 +1143,7 @@ namespace ZendeLia
 				{
 					try
 					{
-						using (Sql sql = new Sql(ProviderType, ServerName, dbNameFriendly))
+						using (Sql sql = new Sql(ProviderType, ServerName, systemDbName))
 						{
 
 							if (sql != null && sql.ConnectionOpen)
@@ -1370,14 +1370,14 @@ namespace ZendeLia
 
 				case DBProviderType.SqlServer:
 
-					var connectionString = new System.Data.SqlClient.SqlConnectionStringBuilder();
-					connectionString.DataSource = ServerName;
-					connectionString.InitialCatalog = "master";
-					connectionString.Add("Integrated Security", true);
-					connectionString.Add("User Instance", false);
-					connectionString.Add("Workstation ID", Environment.MachineName);
+					var sqlBuilder = new System.Data.SqlClient.SqlConnectionStringBuilder();
+					sqlBuilder.DataSource = ServerName;
+					sqlBuilder.InitialCatalog = "master";
+					sqlBuilder.Add("Integrated Security", true);
+					sqlBuilder.Add("User Instance", false);
+					sqlBuilder.Add("Workstation ID", Environment.MachineName);
 
-					using (SqlConnection conn = new SqlConnection(connectionString.ConnectionString))
+					using (SqlConnection conn = new SqlConnection(sqlBuilder.ConnectionString))
 					{
 						bool connected = false;
 						Stopwatch sw = new Stopwatch();
@@ -1862,17 +1862,17 @@ namespace ZendeLia
 				{
 
 					// Look for a space after the top count
-					StringBuilder num = new StringBuilder();
-					int numIndex = 1;
-					char c = queryString["SELECT TOP".Length + numIndex];
+					StringBuilder countText = new StringBuilder();
+					int countOffset = 1;
+					char c = queryString["SELECT TOP".Length + countOffset];
 					while (c != ' ')
 					{
-						num.Append(c);
-						c = queryString["SELECT TOP".Length + (++numIndex)];
+						countText.Append(c);
+						c = queryString["SELECT TOP".Length + (++countOffset)];
 					}
 
 					int limit;
-					if (int.TryParse(num.ToString(), out limit))
+					if (int.TryParse(countText.ToString(), out limit))
 					{
 
 						// Strip off the top clause and add LIMIT at the bottom
