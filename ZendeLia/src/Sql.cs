@@ -1825,10 +1825,10 @@ namespace ZendeLia
 
 		public string ReadString(string queryString, SqlParams sqlParams)
 		{
-			var obj = ExecuteScalar(queryString, sqlParams);
+			var value = ExecuteScalar(queryString, sqlParams);
 			// Any non-string result, including null or DBNull, comes back as an empty string,
 			// never null.
-			return (obj is string) ? (String)obj : "";
+			return (value is string) ? (String)value : "";
 		}
 
 		#endregion
@@ -1914,7 +1914,7 @@ namespace ZendeLia
 						if (parmIndex + parm.Name.Length > queryString.Length - 1 || !char.IsLetterOrDigit(queryString[parmIndex + parm.Name.Length]))
 						{
 
-							// First standardize the parameter name
+							// The parameter name is used as given
 							string paramName = parm.Name;
 
 							// This is a one-off for Pervasive which doesn't support named parameters.  Since we may have
