@@ -111,8 +111,7 @@ namespace ZendeLia
 
                 if (UpdateProgressText != null)
                 {
-                    UpdateProgressTextArgs txt = new UpdateProgressTextArgs(@"Requesting data from " + _mainForm.Historian.HistorianType.GetDescription() + @" server...", link);
-                    UpdateProgressText(null, txt);
+                    UpdateProgressText(null, new UpdateProgressTextArgs(@"Requesting data from " + _mainForm.Historian.HistorianType.GetDescription() + @" server...", link));
                 }
 
                 Stopwatch sw = Stopwatch.StartNew();
@@ -152,8 +151,7 @@ namespace ZendeLia
 
                             if (UpdateProgressText != null)
                             {
-                                UpdateProgressTextArgs txt = new UpdateProgressTextArgs(@"Storing data to Operator10 database...", link);
-                                UpdateProgressText(null, txt);
+                                UpdateProgressText(null, new UpdateProgressTextArgs(@"Storing data to Operator10 database...", link));
                             }
 
                             // A missing or unparseable DbVersion becomes 0, which selects the
@@ -269,8 +267,8 @@ namespace ZendeLia
                                             // Handle note for data value.
                                             if (dbVer >= 23)
                                             {
-                                                sqlStr = string.Format("DELETE FROM DataNotes WHERE FacDir = @facDir AND LocName = @locName AND " +
-                                                    "ParName = @parName AND DataDateTime = @date");
+                                                sqlStr = "DELETE FROM DataNotes WHERE FacDir = @facDir AND LocName = @locName AND " +
+                                                    "ParName = @parName AND DataDateTime = @date";
                                                 // Note failures fill sqlWhich and sqlEx but leave
                                                 // success true, so the value still counts as stored.
                                                 if (!sqlCon.Execute(sqlStr, sqlPms))
