@@ -146,37 +146,37 @@ namespace ZendeLia
         /// <returns>String representation of the FLP</returns>
         public override string ToString()
             {
-            string fpl = "";
+            string flpString = "";
             // A facility name takes precedence over the folder when both are set; the folder is
             // upper-cased, so "data_abc" prints as "DATA_ABC".
             if(!string.IsNullOrWhiteSpace(this._facName))
                 {
-                fpl += this._facName;
+                flpString += this._facName;
                 }
             else if(!string.IsNullOrWhiteSpace(this._facDir))
                 {
-                fpl += this._facDir.ToUpper();
+                flpString += this._facDir.ToUpper();
                 }
             if(!string.IsNullOrWhiteSpace(_locName))
                 {
                 // A colon is added only after existing text, so blank parts are dropped without
                 // leaving empty segments: a location and parameter alone give "Loc:Par", not
                 // ":Loc:Par".
-                if(!string.IsNullOrWhiteSpace(fpl))
+                if(!string.IsNullOrWhiteSpace(flpString))
                     {
-                    fpl += ":";
+                    flpString += ":";
                     }
-                fpl += _locName;
+                flpString += _locName;
                 }
             if(!string.IsNullOrWhiteSpace(_parName))
                 {
-                if(!string.IsNullOrWhiteSpace(fpl))
+                if(!string.IsNullOrWhiteSpace(flpString))
                     {
-                    fpl += ":";
+                    flpString += ":";
                     }
-                fpl += _parName;
+                flpString += _parName;
                 }
-            return fpl;
+            return flpString;
             }//ToString() Override
 
 
