@@ -50,17 +50,17 @@ namespace ZendeLia
                 string logFilePath = GetLogFilePath(Historian);
                 string logMessage = string.Format("{0} {1} ({2}) {3}", DateTime.Now.ToString(StaticMembers.dateFormat), DateTime.Now.ToString("HH:mm:ss"), EntryType.GetDescription(), Message);
                 bool rotate = false;
-                int nrLength = 0;
+                int tailLength = 0;
                 string logMessageMirror = "";
                 using (FileStream logFileFSRead = File.Open(logFilePath, FileMode.OpenOrCreate, FileAccess.Read))
                 {
                     rotate = logFileFSRead.Length + logMessage.Length + 1 >= Math.Pow(1024, 3); // If the log file is about to reach 1GB, we're going to attempt a log rotation....
                     if (rotate)
                     {
-                        nrLength = (int)logFileFSRead.Length - logMessage.Length - 1;
+                        tailLength = (int)logFileFSRead.Length - logMessage.Length - 1;
                         logFileFSRead.Seek(0, SeekOrigin.Begin);
-                        logFileFSRead.Seek(logFileFSRead.Length - nrLength, SeekOrigin.Current);
-                        byte[] buffer = new byte[nrLength];
+                        logFileFSRead.Seek(logFileFSRead.Length - tailLength, SeekOrigin.Current);
+                        byte[] buffer = new byte[tailLength];
                         if (logFileFSRead.Read(buffer, 0, buffer.Length) > 0)
                         {
                             logMessageMirror = System.Text.Encoding.ASCII.GetString(buffer);
