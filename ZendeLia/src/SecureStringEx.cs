@@ -15,14 +15,14 @@ namespace ZendeLia
             if (theSecureString == null || theSecureString.Length == 0)
                 return "";
 
-            var pointers = IntPtr.Zero;
+            var pointer = IntPtr.Zero;
             try
             {
-                pointers = Marshal.SecureStringToGlobalAllocUnicode(theSecureString);
-                return Marshal.PtrToStringUni(pointers);
+                pointer = Marshal.SecureStringToGlobalAllocUnicode(theSecureString);
+                return Marshal.PtrToStringUni(pointer);
             }
             catch { return ""; }
-            finally { Marshal.ZeroFreeGlobalAllocUnicode(pointers); }
+            finally { Marshal.ZeroFreeGlobalAllocUnicode(pointer); }
         }
 
     }
