@@ -11,7 +11,7 @@ namespace ZendeLia
         {
             // Both sides go through Int32, so values outside its range throw OverflowException. A
             // Value of 0 always returns true.
-            var enumValue = Convert.ToInt32(theEnum as object);
+            var enumValue = Convert.ToInt32(theEnum);
             var inputValue = Convert.ToInt32(Value);
             return (enumValue & inputValue) == inputValue;
         }
