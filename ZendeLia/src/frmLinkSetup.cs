@@ -311,13 +311,13 @@ namespace ZendeLia
             // not checked again.
             if (!string.IsNullOrWhiteSpace(txtHistorianTag.Text) && !txtHistorianTag.Text.Equals(btnHistorianTag.Tag))
             {
-                string prevTag = txtHistorianTag.Text;
+                string tag = txtHistorianTag.Text;
                 // TagExists can replace the text through ref. The returned form is written back
                 // and remembered as confirmed.
-                if (_mainForm.Historian.TagExists(ref prevTag))
+                if (_mainForm.Historian.TagExists(ref tag))
                 {
-                    this.txtHistorianTag.Text = prevTag;
-                    this.btnHistorianTag.Tag = prevTag;
+                    this.txtHistorianTag.Text = tag;
+                    this.btnHistorianTag.Tag = tag;
                     this.errorProvider.SetError(this.btnHistorianTag, null);
                 }
                 else
