@@ -616,9 +616,9 @@ namespace ZendeLia
                                     {
                                         _mainForm.ZendeLiaServers.Add(server);
                                         cmbZendeLiaServer.Items.Clear();
-                                        List<string> LocalServer = _mainForm.ZendeLiaServers.ToList();
-                                        LocalServer.Sort();
-                                        this.cmbZendeLiaServer.Items.AddRange(LocalServer.ToArray());
+                                        List<string> LocalServers = _mainForm.ZendeLiaServers.ToList();
+                                        LocalServers.Sort();
+                                        this.cmbZendeLiaServer.Items.AddRange(LocalServers.ToArray());
                                         this.cmbZendeLiaServer.Items.Add(_browseText);
                                     }
                                     cmbZendeLiaServer.SelectedIndex = cmbZendeLiaServer.FindString(server);
@@ -981,8 +981,8 @@ namespace ZendeLia
             {
                 // A start date is accepted when no end date is set (default(DateTime)) or the end
                 // is not earlier. Otherwise the start is cleared.
-                DateTime endHDate = StringEx.ToDateTime(atbEndDate.Text, false);
-                if (endHDate == default(DateTime) || endHDate >= result)
+                DateTime endDate = StringEx.ToDateTime(atbEndDate.Text, false);
+                if (endDate == default(DateTime) || endDate >= result)
                     atbStartDate.Text = result.ToString(StaticMembers.dateFormat);
                 else
                     atbStartDate.Text = "";
