@@ -665,7 +665,7 @@ namespace ZendeLia
                             else
                             {
                                 _mainForm.ZendeLiaFLPs.Remove(key);
-                                List<FLP> MyList = new List<FLP>();
+                                List<FLP> FLPs = new List<FLP>();
                                 // The inner join leaves out LP rows whose FacDir has no matching
                                 // Facility.Directory.
                                 string query = "SELECT t1.FacDir, t2.FacName, LocName, ParName, ParDecimal, Hourly, LowerLimit," +
@@ -674,24 +674,24 @@ namespace ZendeLia
                                 {
                                     foreach (System.Data.DataRow dr in sql.ReadDataTable(query).Rows)
                                     {
-                                        FLP unit = new FLP();
-                                        unit.FacDir = dr["FacDir"].ToString();
-                                        unit.FacName = dr["FacName"].ToString();
-                                        unit.LocName = dr["LocName"].ToString();
-                                        unit.ParName = dr["ParName"].ToString();
+                                        FLP flp = new FLP();
+                                        flp.FacDir = dr["FacDir"].ToString();
+                                        flp.FacName = dr["FacName"].ToString();
+                                        flp.LocName = dr["LocName"].ToString();
+                                        flp.ParName = dr["ParName"].ToString();
                                         // These direct casts throw if a column is NULL or has a
                                         // different type. The LP columns must hold non-null int,
                                         // bool and double values.
-                                        unit.Decimal = (int)dr["ParDecimal"];
-                                        unit.IsHourly = (bool)dr["Hourly"];
-                                        unit.LowerLimit = (double)dr["LowerLimit"];
-                                        unit.UpperLimit = (double)dr["UpperLimit"];
-                                        unit.Protected = (bool)dr["Protected"];
-                                        MyList.Add(unit);
+                                        flp.Decimal = (int)dr["ParDecimal"];
+                                        flp.IsHourly = (bool)dr["Hourly"];
+                                        flp.LowerLimit = (double)dr["LowerLimit"];
+                                        flp.UpperLimit = (double)dr["UpperLimit"];
+                                        flp.Protected = (bool)dr["Protected"];
+                                        FLPs.Add(flp);
                                     }
-                                    MyList.Sort();
-                                    _mainForm.ZendeLiaFLPs.Add(key, MyList);
-                                    errorProvider.SetError(btnZendeLiaFLP, MyList.Count == 0 ? "No FLPs found" : null);
+                                    FLPs.Sort();
+                                    _mainForm.ZendeLiaFLPs.Add(key, FLPs);
+                                    errorProvider.SetError(btnZendeLiaFLP, FLPs.Count == 0 ? "No FLPs found" : null);
                                 }
                             }
                             // If the F:L:P already chosen is not in this database's list, the
@@ -760,28 +760,28 @@ namespace ZendeLia
                         else
                         {
                             _mainForm.ZendeLiaFLPs.Remove(key);
-                            List<FLP> MyList = new List<FLP>();
+                            List<FLP> FLPs = new List<FLP>();
                             string query = "SELECT t1.FacDir, t2.FacName, LocName, ParName, ParDecimal, Hourly, LowerLimit," +
                                            "       UpperLimit, Protected FROM LP AS t1 INNER JOIN Facility AS t2 ON t2.Directory = t1.FacDir";
                             using (Sql sql = new Sql(StaticMembers.providerType, server, database, true))
                             {
                                 foreach (System.Data.DataRow dr in sql.ReadDataTable(query).Rows)
                                 {
-                                    FLP unit = new FLP();
-                                    unit.FacDir = dr["FacDir"].ToString();
-                                    unit.FacName = dr["FacName"].ToString();
-                                    unit.LocName = dr["LocName"].ToString();
-                                    unit.ParName = dr["ParName"].ToString();
-                                    unit.Decimal = (int)dr["ParDecimal"];
-                                    unit.IsHourly = (bool)dr["Hourly"];
-                                    unit.LowerLimit = (double)dr["LowerLimit"];
-                                    unit.UpperLimit = (double)dr["UpperLimit"];
-                                    unit.Protected = (bool)dr["Protected"];
-                                    MyList.Add(unit);
+                                    FLP flp = new FLP();
+                                    flp.FacDir = dr["FacDir"].ToString();
+                                    flp.FacName = dr["FacName"].ToString();
+                                    flp.LocName = dr["LocName"].ToString();
+                                    flp.ParName = dr["ParName"].ToString();
+                                    flp.Decimal = (int)dr["ParDecimal"];
+                                    flp.IsHourly = (bool)dr["Hourly"];
+                                    flp.LowerLimit = (double)dr["LowerLimit"];
+                                    flp.UpperLimit = (double)dr["UpperLimit"];
+                                    flp.Protected = (bool)dr["Protected"];
+                                    FLPs.Add(flp);
                                 }
-                                MyList.Sort();
-                                _mainForm.ZendeLiaFLPs.Add(key, MyList);
-                                errorProvider.SetError(btnZendeLiaFLP, MyList.Count == 0 ? "No FLPs found" : null);
+                                FLPs.Sort();
+                                _mainForm.ZendeLiaFLPs.Add(key, FLPs);
+                                errorProvider.SetError(btnZendeLiaFLP, FLPs.Count == 0 ? "No FLPs found" : null);
                             }
                         }
                     }
