@@ -929,7 +929,7 @@ namespace ZendeLia
                                     }
                                 }
                             }
-                            cmbSummaryType.SelectedIndex = 1;
+                            cmbSummaryType.SelectedIndex = (int)SummaryType.Avg;
                         }
                     }
                     errorProvider.SetError(btnZendeLiaFLP, FLPs.Count == 0 ? "No FLPs found" : null);
