@@ -311,13 +311,13 @@ namespace ZendeLia
             // not checked again.
             if (!string.IsNullOrWhiteSpace(txtHistorianTag.Text) && !txtHistorianTag.Text.Equals(btnHistorianTag.Tag))
             {
-                string prevTag = txtHistorianTag.Text;
+                string tag = txtHistorianTag.Text;
                 // TagExists can replace the text through ref. The returned form is written back
                 // and remembered as confirmed.
-                if (_mainForm.Historian.TagExists(ref prevTag))
+                if (_mainForm.Historian.TagExists(ref tag))
                 {
-                    this.txtHistorianTag.Text = prevTag;
-                    this.btnHistorianTag.Tag = prevTag;
+                    this.txtHistorianTag.Text = tag;
+                    this.btnHistorianTag.Tag = tag;
                     this.errorProvider.SetError(this.btnHistorianTag, null);
                 }
                 else
@@ -616,9 +616,9 @@ namespace ZendeLia
                                     {
                                         _mainForm.ZendeLiaServers.Add(server);
                                         cmbZendeLiaServer.Items.Clear();
-                                        List<string> LocalServer = _mainForm.ZendeLiaServers.ToList();
-                                        LocalServer.Sort();
-                                        this.cmbZendeLiaServer.Items.AddRange(LocalServer.ToArray());
+                                        List<string> LocalServers = _mainForm.ZendeLiaServers.ToList();
+                                        LocalServers.Sort();
+                                        this.cmbZendeLiaServer.Items.AddRange(LocalServers.ToArray());
                                         this.cmbZendeLiaServer.Items.Add(_browseText);
                                     }
                                     cmbZendeLiaServer.SelectedIndex = cmbZendeLiaServer.FindString(server);
@@ -665,7 +665,7 @@ namespace ZendeLia
                             else
                             {
                                 _mainForm.ZendeLiaFLPs.Remove(key);
-                                List<FLP> MyList = new List<FLP>();
+                                List<FLP> FLPs = new List<FLP>();
                                 // The inner join leaves out LP rows whose FacDir has no matching
                                 // Facility.Directory.
                                 string query = "SELECT t1.FacDir, t2.FacName, LocName, ParName, ParDecimal, Hourly, LowerLimit," +
@@ -674,24 +674,24 @@ namespace ZendeLia
                                 {
                                     foreach (System.Data.DataRow dr in sql.ReadDataTable(query).Rows)
                                     {
-                                        FLP unit = new FLP();
-                                        unit.FacDir = dr["FacDir"].ToString();
-                                        unit.FacName = dr["FacName"].ToString();
-                                        unit.LocName = dr["LocName"].ToString();
-                                        unit.ParName = dr["ParName"].ToString();
+                                        FLP flp = new FLP();
+                                        flp.FacDir = dr["FacDir"].ToString();
+                                        flp.FacName = dr["FacName"].ToString();
+                                        flp.LocName = dr["LocName"].ToString();
+                                        flp.ParName = dr["ParName"].ToString();
                                         // These direct casts throw if a column is NULL or has a
                                         // different type. The LP columns must hold non-null int,
                                         // bool and double values.
-                                        unit.Decimal = (int)dr["ParDecimal"];
-                                        unit.IsHourly = (bool)dr["Hourly"];
-                                        unit.LowerLimit = (double)dr["LowerLimit"];
-                                        unit.UpperLimit = (double)dr["UpperLimit"];
-                                        unit.Protected = (bool)dr["Protected"];
-                                        MyList.Add(unit);
+                                        flp.Decimal = (int)dr["ParDecimal"];
+                                        flp.IsHourly = (bool)dr["Hourly"];
+                                        flp.LowerLimit = (double)dr["LowerLimit"];
+                                        flp.UpperLimit = (double)dr["UpperLimit"];
+                                        flp.Protected = (bool)dr["Protected"];
+                                        FLPs.Add(flp);
                                     }
-                                    MyList.Sort();
-                                    _mainForm.ZendeLiaFLPs.Add(key, MyList);
-                                    errorProvider.SetError(btnZendeLiaFLP, MyList.Count == 0 ? "No FLPs found" : null);
+                                    FLPs.Sort();
+                                    _mainForm.ZendeLiaFLPs.Add(key, FLPs);
+                                    errorProvider.SetError(btnZendeLiaFLP, FLPs.Count == 0 ? "No FLPs found" : null);
                                 }
                             }
                             // If the F:L:P already chosen is not in this database's list, the
@@ -760,28 +760,28 @@ namespace ZendeLia
                         else
                         {
                             _mainForm.ZendeLiaFLPs.Remove(key);
-                            List<FLP> MyList = new List<FLP>();
+                            List<FLP> FLPs = new List<FLP>();
                             string query = "SELECT t1.FacDir, t2.FacName, LocName, ParName, ParDecimal, Hourly, LowerLimit," +
                                            "       UpperLimit, Protected FROM LP AS t1 INNER JOIN Facility AS t2 ON t2.Directory = t1.FacDir";
                             using (Sql sql = new Sql(StaticMembers.providerType, server, database, true))
                             {
                                 foreach (System.Data.DataRow dr in sql.ReadDataTable(query).Rows)
                                 {
-                                    FLP unit = new FLP();
-                                    unit.FacDir = dr["FacDir"].ToString();
-                                    unit.FacName = dr["FacName"].ToString();
-                                    unit.LocName = dr["LocName"].ToString();
-                                    unit.ParName = dr["ParName"].ToString();
-                                    unit.Decimal = (int)dr["ParDecimal"];
-                                    unit.IsHourly = (bool)dr["Hourly"];
-                                    unit.LowerLimit = (double)dr["LowerLimit"];
-                                    unit.UpperLimit = (double)dr["UpperLimit"];
-                                    unit.Protected = (bool)dr["Protected"];
-                                    MyList.Add(unit);
+                                    FLP flp = new FLP();
+                                    flp.FacDir = dr["FacDir"].ToString();
+                                    flp.FacName = dr["FacName"].ToString();
+                                    flp.LocName = dr["LocName"].ToString();
+                                    flp.ParName = dr["ParName"].ToString();
+                                    flp.Decimal = (int)dr["ParDecimal"];
+                                    flp.IsHourly = (bool)dr["Hourly"];
+                                    flp.LowerLimit = (double)dr["LowerLimit"];
+                                    flp.UpperLimit = (double)dr["UpperLimit"];
+                                    flp.Protected = (bool)dr["Protected"];
+                                    FLPs.Add(flp);
                                 }
-                                MyList.Sort();
-                                _mainForm.ZendeLiaFLPs.Add(key, MyList);
-                                errorProvider.SetError(btnZendeLiaFLP, MyList.Count == 0 ? "No FLPs found" : null);
+                                FLPs.Sort();
+                                _mainForm.ZendeLiaFLPs.Add(key, FLPs);
+                                errorProvider.SetError(btnZendeLiaFLP, FLPs.Count == 0 ? "No FLPs found" : null);
                             }
                         }
                     }
@@ -929,7 +929,7 @@ namespace ZendeLia
                                     }
                                 }
                             }
-                            cmbSummaryType.SelectedIndex = 1;
+                            cmbSummaryType.SelectedIndex = (int)SummaryType.Avg;
                         }
                     }
                     errorProvider.SetError(btnZendeLiaFLP, FLPs.Count == 0 ? "No FLPs found" : null);
@@ -981,8 +981,8 @@ namespace ZendeLia
             {
                 // A start date is accepted when no end date is set (default(DateTime)) or the end
                 // is not earlier. Otherwise the start is cleared.
-                DateTime endHDate = StringEx.ToDateTime(atbEndDate.Text, false);
-                if (endHDate == default(DateTime) || endHDate >= result)
+                DateTime endDate = StringEx.ToDateTime(atbEndDate.Text, false);
+                if (endDate == default(DateTime) || endDate >= result)
                     atbStartDate.Text = result.ToString(StaticMembers.dateFormat);
                 else
                     atbStartDate.Text = "";
