@@ -18,7 +18,7 @@ namespace ZendeLia
             var theParent = theItem.Owner;
 
             if (theParent is ToolStrip && !(theParent is ToolStripOverflow))
-                return (ToolStrip)theParent;
+                return theParent;
 
             theParent = theItem.GetCurrentParent();
 
@@ -26,7 +26,7 @@ namespace ZendeLia
                 theParent = ((ToolStripOverflow)theParent).OwnerItem.GetCurrentParent();
             
             // Null when the item has no owner and no current parent.
-            return (ToolStrip)theParent;
+            return theParent;
         }
     }
 }
