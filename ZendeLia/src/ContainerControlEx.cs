@@ -13,7 +13,6 @@ namespace ZendeLia
         public static Control ControlWithFocus(this ContainerControl theControl)
         {
             var theParent = (Control) theControl;
-            Control thePrevious = null;
 
             // Descends through nested ActiveControl chains and returns the deepest control
             // reached. When nothing inside is active, the starting container itself is returned.
@@ -22,12 +21,11 @@ namespace ZendeLia
                 while (theParent is ContainerControl)
                 {
                     var theActiveControl = ((ContainerControl) theParent).ActiveControl;
-                    thePrevious = theActiveControl;
 
                     // Stops when nothing is active or a container reports itself as active, which
                     // would otherwise loop forever.
                     if (theActiveControl == null) break;
-                    if (theParent.Equals(thePrevious)) break;
+                    if (theParent.Equals(theActiveControl)) break;
 
                     theParent = theActiveControl;
                 }
@@ -35,9 +33,8 @@ namespace ZendeLia
                 if (theParent is SplitContainer)
                 {
                     var theActiveControl = ((SplitContainer) theParent).ActiveControl;
-                    thePrevious = theActiveControl;
 
-                    if (theActiveControl != null && theParent.Equals(thePrevious) == false)
+                    if (theActiveControl != null && theParent.Equals(theActiveControl) == false)
                     {
                         theParent = theActiveControl;
                         continue;
