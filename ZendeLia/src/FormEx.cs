@@ -22,28 +22,28 @@ namespace ZendeLia
             {
                 try
                 {
-                    var theForm2 = Form.ActiveForm;
+                    var ownerForm = Form.ActiveForm;
 
 
-                    if (theForm2 == null)
+                    if (ownerForm == null)
                     {
                         foreach (var f in Application.OpenForms.Cast<Form>())
                         {
                             if (f.CanFocus)
                             {
-                                theForm2 = f;
+                                ownerForm = f;
                                 break;
                             }
                         }
                     }
 
-                    if (theForm2 == null && Application.OpenForms.Count > 0)
+                    if (ownerForm == null && Application.OpenForms.Count > 0)
                     {
-                        theForm2 = Application.OpenForms[0];
+                        ownerForm = Application.OpenForms[0];
                     }
 
-                    if (theForm2 != null)
-                        owner = theForm2;
+                    if (ownerForm != null)
+                        owner = ownerForm;
                 }
                 catch
                 {
@@ -103,28 +103,28 @@ namespace ZendeLia
             {
                 try
                 {
-                    var theForm2 = Form.ActiveForm;
+                    var ownerForm = Form.ActiveForm;
 
 
-                    if (theForm2 == null)
+                    if (ownerForm == null)
                     {
                         foreach (var f in Application.OpenForms.Cast<Form>())
                         {
                             if (f.CanFocus)
                             {
-                                theForm2 = f;
+                                ownerForm = f;
                                 break;
                             }
                         }
                     }
 
-                    if (theForm2 == null && Application.OpenForms.Count > 0)
+                    if (ownerForm == null && Application.OpenForms.Count > 0)
                     {
-                        theForm2 = Application.OpenForms[0];
+                        ownerForm = Application.OpenForms[0];
                     }
 
-                    if (theForm2 != null)
-                        owner = theForm2;
+                    if (ownerForm != null)
+                        owner = ownerForm;
                 }
                 catch
                 {
