@@ -232,7 +232,7 @@ namespace ZendeLia
             if (theBounds.Count() != 4) return;
 
             var Rect = new Rectangle(Convert.ToInt32(theBounds[0]), Convert.ToInt32(theBounds[1]), Convert.ToInt32(theBounds[2]), Convert.ToInt32(theBounds[3]));
-            var Values = new[] { false, false, false, false };
+            var cornerFound = new[] { false, false, false, false };
             var Loaded = false;
 
 
@@ -275,22 +275,22 @@ namespace ZendeLia
                 }
 
                 // Each corner must fall inside some screen's working area grown by 20 px per side.
-                // Corners may lie on different screens; Values remembers the ones already found.
-                foreach (var Screen in Screen.AllScreens)
+                // Corners may lie on different screens; cornerFound remembers the ones already found.
+                foreach (var screen in Screen.AllScreens)
                 {
-                    var ScreenRect = Screen.WorkingArea;
+                    var ScreenRect = screen.WorkingArea;
                     ScreenRect.Inflate(20, 20);
 
-                    if (Values[0] == false && ScreenRect.Contains(Rect.TopLeft()))
-                        Values[0] = true;
-                    if (Values[1] == false && ScreenRect.Contains(Rect.TopRight()))
-                        Values[1] = true;
-                    if (Values[2] == false && ScreenRect.Contains(Rect.BottomLeft()))
-                        Values[2] = true;
-                    if (Values[3] == false && ScreenRect.Contains(Rect.BottomRight()))
-                        Values[3] = true;
+                    if (cornerFound[0] == false && ScreenRect.Contains(Rect.TopLeft()))
+                        cornerFound[0] = true;
+                    if (cornerFound[1] == false && ScreenRect.Contains(Rect.TopRight()))
+                        cornerFound[1] = true;
+                    if (cornerFound[2] == false && ScreenRect.Contains(Rect.BottomLeft()))
+                        cornerFound[2] = true;
+                    if (cornerFound[3] == false && ScreenRect.Contains(Rect.BottomRight()))
+                        cornerFound[3] = true;
 
-                    if (Values[0] && Values[1] && Values[2] && Values[3])
+                    if (cornerFound[0] && cornerFound[1] && cornerFound[2] && cornerFound[3])
                     {
                         theForm.WindowState = FormWindowState.Normal;
                         theForm.StartPosition = FormStartPosition.Manual;
@@ -304,13 +304,13 @@ namespace ZendeLia
                 // 1920x1080 screen gives left 192, top 108 and size 1536x864.
                 if (!Loaded)
                 {
-                    foreach (var Screen in Screen.AllScreens)
+                    foreach (var screen in Screen.AllScreens)
                     {
-                        if (Screen.Primary)
+                        if (screen.Primary)
                         {
                             theForm.WindowState = FormWindowState.Normal;
                             theForm.StartPosition = FormStartPosition.Manual;
-                            Rect = Screen.Bounds;
+                            Rect = screen.Bounds;
                             theForm.Left = Convert.ToInt32(Rect.Width * .1);
                             theForm.Top = Convert.ToInt32(Rect.Height * .1);
                             theForm.Width = Convert.ToInt32(Rect.Width - (Rect.Width * .2));
