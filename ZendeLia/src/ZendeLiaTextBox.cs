@@ -244,7 +244,7 @@ namespace ZendeLia
                 {
                     // The button is 17 pixels wide and sits 21 pixels from the right edge,
                     // spanning the full height; drawing stays inside the clip.
-                    var r1 = new Rectangle((Width - (17 + 4)), 0, 17, ClientSize.Height);
+                    var buttonRect = new Rectangle((Width - (17 + 4)), 0, 17, ClientSize.Height);
                     if (_Mode == ZendeLiaTextBoxMode.ButtonClickDropDown
                         && VisualStyleRenderer.IsSupported
                         && VisualStyleRenderer.IsElementDefined(VisualStyleElement.ToolBar.SplitButtonDropDown.Normal))
@@ -252,18 +252,18 @@ namespace ZendeLia
                         if (Enabled && !ReadOnly)
                         {
                             if (_isMouseOverButton)
-                                ComboBoxRenderer.DrawDropDownButton(e.Graphics, r1, ComboBoxState.Hot);
+                                ComboBoxRenderer.DrawDropDownButton(e.Graphics, buttonRect, ComboBoxState.Hot);
                             else
                             {
                                 // The split-button element draws 2 pixels lower to line up with
                                 // the hot combo button that takes its place.
-                                r1.Offset(0, 2);
-                                var r = new VisualStyleRenderer(VisualStyleElement.ToolBar.SplitButtonDropDown.Normal);
-                                r.DrawBackground(e.Graphics, r1);
+                                buttonRect.Offset(0, 2);
+                                var renderer = new VisualStyleRenderer(VisualStyleElement.ToolBar.SplitButtonDropDown.Normal);
+                                renderer.DrawBackground(e.Graphics, buttonRect);
                             }
                          }
                         else
-                            ComboBoxRenderer.DrawDropDownButton(e.Graphics, r1, ComboBoxState.Disabled);
+                            ComboBoxRenderer.DrawDropDownButton(e.Graphics, buttonRect, ComboBoxState.Disabled);
                     }
                     else
                     {
@@ -273,34 +273,34 @@ namespace ZendeLia
                             if (Enabled)
                             {
                                 if (_isMouseOverButton)
-                                    ComboBoxRenderer.DrawDropDownButton(e.Graphics, r1, ComboBoxState.Hot);
+                                    ComboBoxRenderer.DrawDropDownButton(e.Graphics, buttonRect, ComboBoxState.Hot);
                                 else
-                                    ComboBoxRenderer.DrawDropDownButton(e.Graphics, r1, ComboBoxState.Normal);
+                                    ComboBoxRenderer.DrawDropDownButton(e.Graphics, buttonRect, ComboBoxState.Normal);
                             }
                             else
-                                ComboBoxRenderer.DrawDropDownButton(e.Graphics, r1, ComboBoxState.Disabled);
+                                ComboBoxRenderer.DrawDropDownButton(e.Graphics, buttonRect, ComboBoxState.Disabled);
                         }
                         else if (_Mode == ZendeLiaTextBoxMode.Modal || _Mode == ZendeLiaTextBoxMode.Calendar)
                         {
                             if (Enabled)
                             {
                                 if (_isMouseOverButton)
-                                    ButtonRenderer.DrawButton(e.Graphics, r1, PushButtonState.Hot);
+                                    ButtonRenderer.DrawButton(e.Graphics, buttonRect, PushButtonState.Hot);
                                 else
-                                    ButtonRenderer.DrawButton(e.Graphics, r1, PushButtonState.Normal);
+                                    ButtonRenderer.DrawButton(e.Graphics, buttonRect, PushButtonState.Normal);
                             }
                             else
-                                ButtonRenderer.DrawButton(e.Graphics, r1, PushButtonState.Disabled);
+                                ButtonRenderer.DrawButton(e.Graphics, buttonRect, PushButtonState.Disabled);
                         }
                         else
-                            ButtonRenderer.DrawButton(e.Graphics, r1, PushButtonState.Disabled);
+                            ButtonRenderer.DrawButton(e.Graphics, buttonRect, PushButtonState.Disabled);
                     }
                     e.Graphics.SmoothingMode = SmoothingMode.None;
                     // Drop-down modes show only an arrow; the dot image is drawn only for the
                     // dialog-style modes.
                     if (_Mode != ZendeLiaTextBoxMode.DropDownList && _Mode != ZendeLiaTextBoxMode.ButtonClickDropDown)
                     {
-                        var rSpot = new Rectangle(r1.X + 5, r1.Y + 5, 7, 8);
+                        var rSpot = new Rectangle(buttonRect.X + 5, buttonRect.Y + 5, 7, 8);
                         e.Graphics.DrawImageUnscaled(Properties.Resources.dotdotdot, rSpot.Location);
                     }
                 }
