@@ -53,10 +53,10 @@ namespace ZendeLia
             {
                 // Each dimension is checked on its own: with width 200 and height 0, the result is
                 // 200 by the base height.
-                int Width = _ItemWidth > 0 ? _ItemWidth : base.MaxItemSize.Width;
-                int Height = _ItemHeight > 0 ? _ItemHeight : base.MaxItemSize.Height;
+                int width = _ItemWidth > 0 ? _ItemWidth : base.MaxItemSize.Width;
+                int height = _ItemHeight > 0 ? _ItemHeight : base.MaxItemSize.Height;
 
-                return new Size(Width, Height);
+                return new Size(width, height);
             }
         }
     }
