@@ -8,11 +8,11 @@ namespace ZendeLia
         /// <summary>
         /// Walks the .Net ToolStrip object structure, including recursion for sub items
         /// </summary>
-        /// <param name="theItem"></param>
-        public static void GetToolStripResources(this ToolStripItemCollection theItem)
+        /// <param name="theItems"></param>
+        public static void GetToolStripResources(this ToolStripItemCollection theItems)
         {
             // The recursion visits every nested drop-down but does nothing at each item.
-            foreach (var item in theItem)
+            foreach (var item in theItems)
             {
                 if (item is ToolStripSplitButton)
                     GetToolStripResources(((ToolStripSplitButton)item).DropDownItems);
