@@ -22,7 +22,7 @@ namespace ZendeLia
             get { return m_HideTabs; }
             set
             {
-                // UpdateStyles runs only on a real change, and turning tabs on forces Multiline,
+                // UpdateStyles runs only on a real change, and hiding the tabs forces Multiline,
                 // which the Multiline override also pins while tabs are hidden.
                 if (m_HideTabs != value)
                 {
