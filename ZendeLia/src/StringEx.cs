@@ -146,44 +146,44 @@ namespace ZendeLia
             // Count of kept characters before the first '.'. Zero means none was seen, so a '.'
             // before any kept character is ignored.
             int DecimalPoint = 0;
-            var HexString = string.Empty;
+            var Base66String = string.Empty;
             ulong Radix = 1;
             ulong Code = 0;
 
             for (int x = 0; x < theString.Length; x++)
             {
                 if (DecimalPoint == 0 && theString[x] == '.')
-                    DecimalPoint = HexString.Length;
+                    DecimalPoint = Base66String.Length;
 
                 // Only spaces and ASCII letters and digits are kept. Punctuation and other
                 // characters are skipped without ending the scan.
                 if (theString[x] == ' ' || (theString[x] < 128 && char.IsLetterOrDigit(theString, x)))
                 {
-                    HexString += theString[x];
+                    Base66String += theString[x];
 
                     // At most ten characters are kept, or nine once a '.' has been counted. Ten
                     // base-66 digits stay below 2^64.
-                    if (HexString.Length >= (DecimalPoint == 0 ? 10 : 9))
+                    if (Base66String.Length >= (DecimalPoint == 0 ? 10 : 9))
                         break;
                 }
             }
 
             // If no usable letters were found, return min value for this case...
-            if (string.IsNullOrWhiteSpace(HexString)) return Double.MinValue;
+            if (string.IsNullOrWhiteSpace(Base66String)) return Double.MinValue;
 
             // Each kept character is a base-66 digit, with the first character lowest: space is 1,
             // '0'-'9' are 2-11, 'A'-'Z' are 12-37 and 'a'-'z' are 38-63. "AB" gives 12 + 13*66 =
             // 870.
-            for (int x = 0; x < HexString.Length; x++)
+            for (int x = 0; x < Base66String.Length; x++)
             {
-                if (HexString[x] == ' ')
+                if (Base66String[x] == ' ')
                     Code += Radix;
-                else if (char.IsDigit(HexString, x))
-                    Code += (ulong)(HexString[x] - '0' + 2) * Radix;
-                else if (char.IsUpper(HexString, x))
-                    Code += (ulong)(HexString[x] - 'A' + 12) * Radix;
+                else if (char.IsDigit(Base66String, x))
+                    Code += (ulong)(Base66String[x] - '0' + 2) * Radix;
+                else if (char.IsUpper(Base66String, x))
+                    Code += (ulong)(Base66String[x] - 'A' + 12) * Radix;
                 else
-                    Code += (ulong)(HexString[x] - 'a' + 38) * Radix;
+                    Code += (ulong)(Base66String[x] - 'a' + 38) * Radix;
 
                 Radix *= 66;
             }
