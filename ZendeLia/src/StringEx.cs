@@ -518,12 +518,12 @@ namespace ZendeLia
 
                             // A full day means the midnight that ends the date, so "3/15/2024
                             // 24:00" gives 2024-03-16 00:00:00.001.
-                            bool isHourly = Hourly && Time == new TimeSpan(1, 0, 0, 0);
+                            bool isHourlyMarker = Hourly && Time == new TimeSpan(1, 0, 0, 0);
 
-                            DateTime parsedDate = new DateTime(Date.Year, Date.Month, Date.Day, isHourly ? 0 : Time.Hours, Time.Minutes, 0, isHourly || Time.Hours > 0 || Time.Minutes > 0 ? 1 : 0);
+                            DateTime parsedDate = new DateTime(Date.Year, Date.Month, Date.Day, isHourlyMarker ? 0 : Time.Hours, Time.Minutes, 0, isHourlyMarker || Time.Hours > 0 || Time.Minutes > 0 ? 1 : 0);
                             // The last date is not moved forward, because AddDays would throw
                             // there.
-                            if (isHourly && parsedDate.Date < DateTime.MaxValue.Date)
+                            if (isHourlyMarker && parsedDate.Date < DateTime.MaxValue.Date)
                                 parsedDate = parsedDate.AddDays(1);
 
                             return parsedDate;
