@@ -70,7 +70,7 @@ namespace ZendeLia
                 out lphEnum
             );
 
-            if ((int)retval == (int)NativeMethods.ErrorCodes.NO_ERROR)
+            if (retval == NativeMethods.ErrorCodes.NO_ERROR)
             {
                 while (true)
                 {
@@ -91,7 +91,7 @@ namespace ZendeLia
                      * If the WNetEnumResource function fails because either the dwBuffersize was too small
                      * to contain a single entry, or there are no more entries, then exit the loop.
                      */
-                    if (retval != (int)NativeMethods.ErrorCodes.NO_ERROR)
+                    if (retval != NativeMethods.ErrorCodes.NO_ERROR)
                         break;
 
                     for (int i = 0; i < dwResultEnum; i++)
