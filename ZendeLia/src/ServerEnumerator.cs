@@ -8,11 +8,11 @@ namespace ZendeLia
 {
     class ServerEnumerator : IEnumerable
     {
-        private ArrayList aData;
+        private ArrayList servers;
 
         public ServerEnumerator()
         {
-            aData = new ArrayList();
+            servers = new ArrayList();
             NativeMethods.NETRESOURCE rsrc = new NativeMethods.NETRESOURCE();
 
             EnumerateServers(
@@ -28,19 +28,19 @@ namespace ZendeLia
             {
                 // NOTE: This little block makes sure the local machine name will always
                 // appear in the list of computers that can be browsed.
-                if (aData.Count == 0 || 
-                    !aData.Cast<string>().Contains(localMachineName))
-                    aData.Add(localMachineName);
+                if (servers.Count == 0 || 
+                    !servers.Cast<string>().Contains(localMachineName))
+                    servers.Add(localMachineName);
             }
-            aData.Sort(StringComparer.OrdinalIgnoreCase);
+            servers.Sort(StringComparer.OrdinalIgnoreCase);
         }
 
         public IEnumerator GetEnumerator()
         {
-            return aData.GetEnumerator();
+            return servers.GetEnumerator();
         }
 
-        public int Count { get { return aData.Count; } }
+        public int Count { get { return servers.Count; } }
 
         private void EnumerateServers(
             NativeMethods.NETRESOURCE pRsrc,
@@ -102,7 +102,7 @@ namespace ZendeLia
                         );
 
                         if (pRsrc.dwDisplayType == displayType)
-                            aData.Add(pRsrc.lpRemoteName.TrimStart(new char[] { '\\' }));
+                            servers.Add(pRsrc.lpRemoteName.TrimStart(new char[] { '\\' }));
 
                         /*
                          * Call ourselves recursively
