@@ -372,13 +372,12 @@ namespace ZendeLia
                     if (string.IsNullOrWhiteSpace(DtiPvGetDbDictionaryPath(dbName)))
                     {
                         short result = -1;
-                        string newServerName = null;
+                        string dictPath = null;
 
-                        // The two-argument GetServer puts the lowercased path, not a server name,
-                        // into newServerName. That path becomes the dictionary path.
-                        if (GetServer(dbPath, ref newServerName))
+                        // The two-argument GetServer puts the lowercased path into dictPath.
+                        if (GetServer(dbPath, ref dictPath))
                         {
-                            result = DtiPvCreateDatabase(dbName, newServerName);
+                            result = DtiPvCreateDatabase(dbName, dictPath);
 
                             // When the DSN create returns 7019, the DSN is deleted and created
                             // again. The database result alone decides r.
@@ -404,7 +403,7 @@ namespace ZendeLia
                                         {
                                             if (DtiPvConnectServer(serverName, SecureStringEx.Decrypt(l.Username), SecureStringEx.Decrypt(l.Password)) == 0)
                                             {
-                                                result = DtiPvCreateDatabase(dbName, newServerName);
+                                                result = DtiPvCreateDatabase(dbName, dictPath);
 
                                                 if ((result == 0) && (PvCreateDSN(_handle, dbName, dbName, dbName, 0) == 7019) && (PvDeleteDSN(_handle, dbName) == 0))
                                                     PvCreateDSN(_handle, dbName, dbName, dbName, 0);
