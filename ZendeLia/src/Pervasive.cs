@@ -613,7 +613,7 @@ namespace ZendeLia
         /// <returns></returns>
         public bool SetOwner (string FileName, int Set)
         {
-            bool e = false;
+            bool success = false;
 
             if (!string.IsNullOrWhiteSpace(FileName))
             {
@@ -659,7 +659,7 @@ namespace ZendeLia
 
                     // Status 50 counts as success, so a file that already has an owner reports
                     // true.
-                    e = (((b == BtrStatus.B_NO_ERROR) || (b == BtrStatus.B_OWNER_ALREADY_SET)) ? true : false);
+                    success = ((b == BtrStatus.B_NO_ERROR) || (b == BtrStatus.B_OWNER_ALREADY_SET));
 
                     // Closed only after a successful open. The close status is not checked.
                     BtrCall(BtrOperation.B_CLOSE, pBlock, (IntPtr)0, ref dLen, (IntPtr)0, 0, (char)0);
@@ -668,7 +668,7 @@ namespace ZendeLia
                 Marshal.FreeHGlobal(pBlock);
             }
 
-            return e;
+            return success;
         }
 
         [DllImport("w3btrv7.dll", EntryPoint = "BTRCALL", CallingConvention = CallingConvention.StdCall)]
