@@ -548,9 +548,9 @@ namespace ZendeLia
             }
             else
             {
-                DriveInfo D = new DriveInfo(licensePath);
+                DriveInfo drive = new DriveInfo(licensePath);
 
-                if (D.DriveType == DriveType.Network)
+                if (drive.DriveType == DriveType.Network)
                 {
                     // Any failure in the lookup leaves r false with both refs null.
                     try
