@@ -153,7 +153,7 @@ namespace ZendeLia
                 case "System.Data.SqlTypes.SqlMoney":
                 case "System.Money":
                 case "System.SmallMoney":
-                    // 'Convert the theObject to Double
+                    // Money values are converted to double.
                     try { Value = Convert.ToDouble(heldValue); }
                     catch { Value = DBNull.Value; }
                     return DbType.Double;
