@@ -372,13 +372,12 @@ namespace ZendeLia
                     if (string.IsNullOrWhiteSpace(DtiPvGetDbDictionaryPath(dbName)))
                     {
                         short result = -1;
-                        string newServerName = null;
+                        string dictPath = null;
 
-                        // The two-argument GetServer puts the lowercased path, not a server name,
-                        // into newServerName. That path becomes the dictionary path.
-                        if (GetServer(dbPath, ref newServerName))
+                        // The two-argument GetServer puts the lowercased path into dictPath.
+                        if (GetServer(dbPath, ref dictPath))
                         {
-                            result = DtiPvCreateDatabase(dbName, newServerName);
+                            result = DtiPvCreateDatabase(dbName, dictPath);
 
                             // When the DSN create returns 7019, the DSN is deleted and created
                             // again. The database result alone decides r.
@@ -404,7 +403,7 @@ namespace ZendeLia
                                         {
                                             if (DtiPvConnectServer(serverName, SecureStringEx.Decrypt(l.Username), SecureStringEx.Decrypt(l.Password)) == 0)
                                             {
-                                                result = DtiPvCreateDatabase(dbName, newServerName);
+                                                result = DtiPvCreateDatabase(dbName, dictPath);
 
                                                 if ((result == 0) && (PvCreateDSN(_handle, dbName, dbName, dbName, 0) == 7019) && (PvDeleteDSN(_handle, dbName) == 0))
                                                     PvCreateDSN(_handle, dbName, dbName, dbName, 0);
@@ -549,9 +548,9 @@ namespace ZendeLia
             }
             else
             {
-                DriveInfo D = new DriveInfo(licensePath);
+                DriveInfo drive = new DriveInfo(licensePath);
 
-                if (D.DriveType == DriveType.Network)
+                if (drive.DriveType == DriveType.Network)
                 {
                     // Any failure in the lookup leaves r false with both refs null.
                     try
@@ -614,7 +613,7 @@ namespace ZendeLia
         /// <returns></returns>
         public bool SetOwner (string FileName, int Set)
         {
-            bool e = false;
+            bool success = false;
 
             if (!string.IsNullOrWhiteSpace(FileName))
             {
@@ -660,7 +659,7 @@ namespace ZendeLia
 
                     // Status 50 counts as success, so a file that already has an owner reports
                     // true.
-                    e = (((b == BtrStatus.B_NO_ERROR) || (b == BtrStatus.B_OWNER_ALREADY_SET)) ? true : false);
+                    success = ((b == BtrStatus.B_NO_ERROR) || (b == BtrStatus.B_OWNER_ALREADY_SET));
 
                     // Closed only after a successful open. The close status is not checked.
                     BtrCall(BtrOperation.B_CLOSE, pBlock, (IntPtr)0, ref dLen, (IntPtr)0, 0, (char)0);
@@ -669,7 +668,7 @@ namespace ZendeLia
                 Marshal.FreeHGlobal(pBlock);
             }
 
-            return e;
+            return success;
         }
 
         [DllImport("w3btrv7.dll", EntryPoint = "BTRCALL", CallingConvention = CallingConvention.StdCall)]
